@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class TriggeableObject : MecanicaGeneral
+{
+    public abstract void Activate();
+}

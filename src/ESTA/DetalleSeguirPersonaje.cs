@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class DetalleSeguirPersonaje : MonoBehaviour {
+    void Start() {
+
+    }
+
+    void Update() {
+    }
+}

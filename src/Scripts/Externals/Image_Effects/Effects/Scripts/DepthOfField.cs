@@ -1,0 +1,6 @@
+public enum StorkeAnimationAngleMode
+{
+    RotateLeft = 0,
+    RotateRight = 1,
+    Jitter = 2,
+}

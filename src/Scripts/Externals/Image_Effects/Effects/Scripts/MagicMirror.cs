@@ -1,0 +1,6 @@
+public enum CombineMode
+{
+	Max = 0,
+	Min = 1,
+	Intensity = 2,
+}

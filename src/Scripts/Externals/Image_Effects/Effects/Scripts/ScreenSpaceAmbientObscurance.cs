@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum Grading
+{
+    None = 0,
+    Grade = 1,
+}
