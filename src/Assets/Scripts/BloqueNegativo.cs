@@ -289,7 +289,7 @@ public class BloqueNegativo : MecanicaGeneral {
                 MoveOnNega aux = move_on_negas[i];
                 Vector3 dir;
                 Vector3 direccion_I = direccion;
-                if(aux.current_movement == MoveOnNega.state.horizontal)
+                if(aux.current_movement == MoveOnNega.MovementDirection.horizontal)
                 {
                     dir = Vector3.right;
                     if (Personaje.instance.tipo_actual == Personaje.tipo_movimiento.vertical){
@@ -319,7 +319,7 @@ public class BloqueNegativo : MecanicaGeneral {
                     coordenadas = Vector3.Scale(dir, direccion_I);
                 }
                 nueva_pos = posiciones_iniciales_nega[i] + coordenadas * auxiliar;
-                if (aux.current_movement == MoveOnNega.state.horizontal)
+                if (aux.current_movement == MoveOnNega.MovementDirection.horizontal)
                 {
                     nueva_pos.y = aux.transform.position.y;
                     nueva_pos.z = aux.transform.position.z;

@@ -9,8 +9,8 @@ public class CopyColor : MonoBehaviour {
 		if(ref_renderer){
 			sprite_renderer = GetComponent<SpriteRenderer>();
 			sprite_renderer.sharedMaterial = ref_renderer.sharedMaterial;
-			if(ref_renderer.GetComponent<ShapeConColor>()){
-				ref_renderer.GetComponent<ShapeConColor>().copy_color_objects.Add(this);
+			if(ref_renderer.GetComponent<SolidoGeneral>()){
+				ref_renderer.GetComponent<SolidoGeneral>().copy_color_objects.Add(this);
 			}else{
 				sprite_renderer.color = ref_renderer.color;
 			}

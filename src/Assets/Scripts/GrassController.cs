@@ -6,7 +6,7 @@ public class GrassController : MonoBehaviour {
 	private Transform sprite;
 	private Transform current_collider;
 
-	public SolidoColor solido_ref;
+	public SolidoGeneral solido_ref;
 	private Personaje.tipo_movimiento tipo;
 	private Vector3 initial_euler;
 
@@ -24,7 +24,7 @@ public class GrassController : MonoBehaviour {
 		return sprite.GetComponent<SpriteRenderer> ();
 	}
 
-	public bool SetUpGrass(SolidoColor new_solido_ref){
+	public bool SetUpGrass(SolidoGeneral new_solido_ref){
 		solido_ref = new_solido_ref;
 
 		Vector3 scale = solido_ref.transform.localScale;

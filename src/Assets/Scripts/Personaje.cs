@@ -335,7 +335,7 @@ public class Personaje : MonoBehaviour {
                         }
                         else {
                             if(something_down) {
-                                something_down.GetComponent<ShapeConColor>().BlockedGlow();
+                                something_down.GetComponent<SolidoGeneral>().BlockedGlow();
                             }
                             change_colors = true;
                             up_button_pressed = true;
@@ -364,7 +364,7 @@ public class Personaje : MonoBehaviour {
                         }
                         else {
                             if(something_up) {
-                                something_up.GetComponent<ShapeConColor>().BlockedGlow();
+                                something_up.GetComponent<SolidoGeneral>().BlockedGlow();
                             }
                             change_colors = true;
                             down_button_pressed = true;

@@ -247,7 +247,7 @@ public class Rotador : MecanicaGeneral
                         {
                             if (p_con_p.gameObject.layer == 8)
                             {
-                                p_con_p.GetComponent<ShapeConColor>().BlockedGlow();
+                                p_con_p.GetComponent<SolidoGeneral>().BlockedGlow();
                             }
                             else if (p_con_p.GetComponent<Personaje>())
                             {

@@ -1,4 +1,5 @@
 using DG.Tweening;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,6 +13,8 @@ public class SolidoGeneral : EtherealObject
     private float alto;
     protected Color can_not_move_color = new Color(.65f, .65f, .65f, 1f);
     public bool efecto_on;
+    public bool color_random;
+    public List<CopyColor> copy_color_objects = new List<CopyColor>();
 
     private MoveOnNega _moveOnNega;
 
@@ -21,6 +24,8 @@ public class SolidoGeneral : EtherealObject
         {
             _renderer = transform.FindChild("renderer").GetComponent<SpriteRenderer>();
         }
+        if (!_renderer)
+            _renderer = GetComponent<SpriteRenderer>();
     }
 
     protected override void Start()
@@ -49,9 +54,17 @@ public class SolidoGeneral : EtherealObject
 
     void Update()
     {
+        //Las copias (pasto, detalles) siguen el color del solido
+        if (_renderer)
+        {
+            foreach (CopyColor copia in copy_color_objects)
+            {
+                if (copia) copia.SetColor(_renderer.color);
+            }
+        }
         if (_moveOnNega)
         {
-            if (_moveOnNega.current_movement == MoveOnNega.MovementType.both_up_down)
+            if (_moveOnNega.current_movement == MoveOnNega.MovementDirection.vertical)
             {
                 if (Personaje.instance.tipo_actual == Personaje.tipo_movimiento.horizontal)
                 {
@@ -89,6 +102,27 @@ public class SolidoGeneral : EtherealObject
         SelectorColoresBase.instance.ErrorSfx();
         _renderer.DOKill(false);
         _renderer.DOColor(Color.black, 0.5f).OnComplete(BackToInitialColor);
+    }
+
+    //Toma un color de la paleta actual: el color base del selector, o uno al azar si es color_random
+    public void SeleccionarColor()
+    {
+        Color[] paleta = SelectorColoresBase.instance.paleta;
+        if (paleta == null || paleta.Length == 0)
+        {
+            return;
+        }
+        CambiarColorPorAgarrarTarget(color_random ? paleta[Random.Range(0, paleta.Length)] : SelectorColoresBase.instance.color_actual, 1f);
+    }
+
+    public void CambiarColorPorAgarrarTarget(Color nuevo_color, float duracion)
+    {
+        can_not_move_color = nuevo_color; //BlockedGlow vuelve a este color
+        if (_renderer)
+        {
+            _renderer.DOKill(false);
+            _renderer.DOColor(nuevo_color, duracion);
+        }
     }
 
     public bool InsideDarkZone(bool is_horizontal)

@@ -167,9 +167,9 @@ public class Target : MonoBehaviour
        
         foreach(Collider2D col in cols)
         {
-            if (col.gameObject.GetComponent<ShapeConColor>() && col.gameObject.GetComponent<ShapeConColor>().color_random)
+            if (col.gameObject.GetComponent<SolidoGeneral>() && col.gameObject.GetComponent<SolidoGeneral>().color_random)
             {
-                col.gameObject.GetComponent<ShapeConColor>().CambiarColorPorAgarrarTarget(colores[Random.Range(0, 3)], tiempo);
+                col.gameObject.GetComponent<SolidoGeneral>().CambiarColorPorAgarrarTarget(colores[Random.Range(0, 3)], tiempo);
             }
         }
     }

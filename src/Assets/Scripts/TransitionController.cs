@@ -32,7 +32,7 @@ public class TransitionController : MonoBehaviour
     {
         if (SelectorColoresBase.instance)
         {
-            if (ValoresGlobales.instance.current_scene_type == ValoresGlobales.SceneType.start)
+            if (ValoresGlobales.instance.current_scene_type == Initializer.type.menu)
             {
                 SelectorColoresBase.instance.scale_reference = 1f;
             }

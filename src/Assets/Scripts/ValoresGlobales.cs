@@ -233,7 +233,7 @@ public class ValoresGlobales : MonoBehaviour {
             Transform path_parent = SelectorColoresBase.instance.transform;
             for (int i = 0; i < path_parent.childCount; i++)
             {
-                if (path_parent.GetChild(i).GetComponent<SolidoColor>() && path_parent.GetChild(i).GetComponent<SolidoColor>().save_last_position)
+                if (path_parent.GetChild(i).GetComponent<SolidoGeneral>() && path_parent.GetChild(i).GetComponent<SolidoGeneral>().save_last_position)
                 {
                     path_childs_count++;
                 }

@@ -26,9 +26,9 @@ public class CollisionController : MonoBehaviour {
         {
             for (int i = 0;i < hit.Length;i++)
             {
-                if (hit[i].GetComponent<ShapeConColor>())
+                if (hit[i].GetComponent<SolidoGeneral>())
                 {
-                    hit[i].GetComponent<ShapeConColor>().BlockedGlow();
+                    hit[i].GetComponent<SolidoGeneral>().BlockedGlow();
                 }
             }
             return false;

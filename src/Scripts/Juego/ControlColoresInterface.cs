@@ -66,7 +66,7 @@ public class ControlColoresInterface : MonoBehaviour {
 
     void CheckColores(Scene scene,LoadSceneMode mode)
     {
-        if (ValoresGlobales.instance.current_scene_type != Initializer.type.initial)
+        if (ValoresGlobales.instance.current_scene_type != Initializer.type.menu)
         {
             
                 Color transparente_white = Color.white;

@@ -126,7 +126,7 @@ public class ControlIndicadores : MonoBehaviour
             this.indicador_action.transform.position = Personaje.instance.transform.position;
             this.indicador_inferior.transform.position = Personaje.instance.transform.position - (Personaje.instance.transform.up * 0.9f);
             this.indicador_superior.transform.position = Personaje.instance.transform.position + (Personaje.instance.transform.up * 0.9f);
-            if (Personaje.instance.tipo_actual == Tipo.circulo)
+            if (Personaje.instance.tipo_actual == Personaje.tipo_movimiento.horizontal)
             {
                 this.indicador_superior.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
                 this.indicador_inferior.transform.localRotation = Quaternion.Euler(0f, 0f, 180f);

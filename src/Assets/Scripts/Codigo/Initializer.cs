@@ -53,10 +53,10 @@ public class Initializer : MonoBehaviour {
 			CameraController.instance.PauseFollow ();
 			TransitionController.instance.ChangeValueDiscrete (0f);
 			CreateKaliCamera (true);
-			if (ValoresGlobales.instance.current_situacion == ValoresGlobales.situacion.first_time || ValoresGlobales.instance.id_puerta == -1) {
+			if (ValoresGlobales.instance.current_situacion == ValoresGlobales.situacion.inicial || ValoresGlobales.instance.id_puerta == -1) {
 				PuertaGlobal.puerta_para_salir = GameObject.Find ("PuertaInicial").GetComponent<PuertaGlobal> ();
 			} else {
-				if (ValoresGlobales.instance.last_tipo_movimiento == ValoresGlobales.tipo_movimiento.derecha_izq) {
+				if (ValoresGlobales.instance.last_tipo_movimiento == Personaje.tipo_movimiento.horizontal) {
 					Controlador.instance.main_camera.transform.eulerAngles = new Vector3 (0f, 0f, 0f);
 				} else {
 					Controlador.instance.main_camera.transform.eulerAngles = new Vector3 (0f, 0f, 90f);
@@ -70,7 +70,7 @@ public class Initializer : MonoBehaviour {
 			Personaje.instance.transform.position = pos_final_personaje;
 			pos_final_personaje.z = Controlador.instance.main_camera.transform.position.z;
 			Controlador.instance.main_camera.transform.position = pos_final_personaje;
-			if (Personaje.instance.tipo_actual == ValoresGlobales.tipo_movimiento.derecha_izq) {
+			if (Personaje.instance.tipo_actual == Personaje.tipo_movimiento.horizontal) {
 				Controlador.instance.main_camera.transform.eulerAngles = new Vector3 (0f, 0f, 0f);
 			} else {
 				Controlador.instance.main_camera.transform.eulerAngles = new Vector3 (0f, 0f, 90f);
@@ -99,7 +99,7 @@ public class Initializer : MonoBehaviour {
 			Personaje.instance.transform.position = pos_final_personaje;
 			pos_final_personaje.z = Controlador.instance.main_camera.transform.position.z;
 			Controlador.instance.main_camera.transform.position = pos_final_personaje;
-			if (Personaje.instance.tipo_actual == ValoresGlobales.tipo_movimiento.derecha_izq) {
+			if (Personaje.instance.tipo_actual == Personaje.tipo_movimiento.horizontal) {
 				Controlador.instance.main_camera.transform.eulerAngles = new Vector3 (0f, 0f, 0f);
 			} else {
 				Controlador.instance.main_camera.transform.eulerAngles = new Vector3 (0f, 0f, 90f);
@@ -139,7 +139,7 @@ public class Initializer : MonoBehaviour {
 				Personaje.instance.transform.position = pos_final_personaje;
 				pos_final_personaje.z = Controlador.instance.main_camera.transform.position.z;
 				Controlador.instance.main_camera.transform.position = pos_final_personaje;
-				if (Personaje.instance.tipo_actual == ValoresGlobales.tipo_movimiento.derecha_izq) {
+				if (Personaje.instance.tipo_actual == Personaje.tipo_movimiento.horizontal) {
 					Controlador.instance.main_camera.transform.eulerAngles = new Vector3 (0f, 0f, 0f);
 				} else {
 					Controlador.instance.main_camera.transform.eulerAngles = new Vector3 (0f, 0f, 90f);
@@ -163,7 +163,7 @@ public class Initializer : MonoBehaviour {
 			Personaje.instance.transform.position = pos_final_personaje;
 			pos_final_personaje.z = Controlador.instance.main_camera.transform.position.z;
 			Controlador.instance.main_camera.transform.position = pos_final_personaje;
-			if (Personaje.instance.tipo_actual == ValoresGlobales.tipo_movimiento.derecha_izq) {
+			if (Personaje.instance.tipo_actual == Personaje.tipo_movimiento.horizontal) {
 				Controlador.instance.main_camera.transform.eulerAngles = new Vector3 (0f, 0f, 0f);
 			} else {
 				Controlador.instance.main_camera.transform.eulerAngles = new Vector3 (0f, 0f, 90f);

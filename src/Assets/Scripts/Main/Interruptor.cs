@@ -72,13 +72,13 @@ public class Interruptor : MecanicaGeneral
 
         if (left || right) {
             if (left) {
-                if (left.GetComponent<ShapeConColor>()) {
-                    left.GetComponent<ShapeConColor>().BlockedGlow();
+                if (left.GetComponent<SolidoGeneral>()) {
+                    left.GetComponent<SolidoGeneral>().BlockedGlow();
                 }
             }
             else {
-                if (right.GetComponent<ShapeConColor>()) {
-                    right.GetComponent<ShapeConColor>().BlockedGlow();
+                if (right.GetComponent<SolidoGeneral>()) {
+                    right.GetComponent<SolidoGeneral>().BlockedGlow();
                 }
             }
             return false;
@@ -187,7 +187,7 @@ public class Interruptor : MecanicaGeneral
         _outline.DOScale(initial_scale_outline, 0.25f).SetEase(Ease.InOutElastic);
         Vector3 position = Personaje.instance.transform.position;
         Vector3 enter = position;
-        if(Personaje.instance.tipo_actual == Personaje.tipos.cuadrado) {
+        if(Personaje.instance.tipo_actual == Personaje.tipo_movimiento.horizontal) {
             if (position.x > transform.position.x) {
                 _outline = transform.FindChild("outline_right");
                 if (!after_action) {
@@ -300,7 +300,7 @@ public class Interruptor : MecanicaGeneral
     public override void SpecificAction() {
         Vector3 position = Personaje.instance.transform.position;
         Vector3 next_pos = position;
-        if (Personaje.instance.tipo_actual == Personaje.tipos.cuadrado) {
+        if (Personaje.instance.tipo_actual == Personaje.tipo_movimiento.horizontal) {
             if (position.x > transform.position.x) {
                 next_pos.x = transform.position.x - 0.75f;
             }
@@ -345,7 +345,7 @@ public class Interruptor : MecanicaGeneral
             foreach (Collider2D col in collider) {
                 if (col.transform != objeto.transform) {
                     if(col.gameObject.layer == 8) {
-                        col.GetComponent<ShapeConColor>().BlockedGlow();
+                        col.GetComponent<SolidoGeneral>().BlockedGlow();
                     }
                     else if (col.GetComponent<Personaje>()) {
                         col.GetComponent<Personaje>().PersonajeError();

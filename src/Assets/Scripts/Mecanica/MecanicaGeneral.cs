@@ -65,8 +65,8 @@ public abstract class MecanicaGeneral : EtherealObject {
     protected virtual bool FreeSpaceForAction() {
         Collider2D col = Physics2D.OverlapBox(transform.position, new Vector2(0.75f,0.75f), 0f, 256);
         if (col) {
-            if (col.GetComponent<ShapeConColor>()) {
-                col.GetComponent<ShapeConColor>().BlockedGlow();
+            if (col.GetComponent<SolidoGeneral>()) {
+                col.GetComponent<SolidoGeneral>().BlockedGlow();
             }
             return false;
         } else {

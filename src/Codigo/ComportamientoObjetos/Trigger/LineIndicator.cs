@@ -60,7 +60,7 @@ public class LineIndicator : MonoBehaviour
 					}
 				}
 				
-				if (target.tipo_actual == _tipo.Circulo) {					
+				if (target.tipo_actual == Personaje.tipo_movimiento.horizontal) {					
 					if (target.transform.position.y > _transform.position.y) {
 						// Reposicionamiento indicador superior
 						_linesIndicatorDrag[0].startWidth = 0.5f;
@@ -135,7 +135,7 @@ public class LineIndicator : MonoBehaviour
 				float y_size = _collider.size.y * _transform.localScale.y;
 
 				// Bloque para tipo agua
-				if (target.tipo_actual == _tipo.Circulo) {
+				if (target.tipo_actual == Personaje.tipo_movimiento.horizontal) {
 					if (target.transform.position.y > _transform.position.y) {
 						_lineIndicator.startWidth = 0.5f;
 						_lineIndicator.endWidth = 0;

@@ -17,7 +17,7 @@ public class MoveOnNega : MonoBehaviour
     public float limite_y_positivo, limite_y_negativo, limite_x_positivo, limite_x_negativo;
     private int current_case = 0;
 
-    public SolidoColor _solidoColor;
+    public SolidoGeneral _solidoColor;
 
     public MovementDirection current_movement;
 
@@ -47,7 +47,7 @@ public class MoveOnNega : MonoBehaviour
         BloqueNegativo.OnEnterZone += HighElement;
         BloqueNegativo.OnExitZone += DownElement;
 
-        _solidoColor = GetComponent<SolidoColor>();
+        _solidoColor = GetComponent<SolidoGeneral>();
 
         _collider = GetComponent<BoxCollider2D>();
 

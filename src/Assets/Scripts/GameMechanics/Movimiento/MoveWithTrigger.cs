@@ -5,7 +5,7 @@ public class MoveWithTrigger : MonoBehaviour
     public Vector3 traslation;
     private Vector3 original_translation;
 
-    private SolidoColor _solido;
+    private SolidoGeneral _solido;
 
     public bool positive;
 
@@ -17,7 +17,7 @@ public class MoveWithTrigger : MonoBehaviour
     {
         original_translation = traslation;
         positive = true; 
-        _solido = GetComponent<SolidoColor>();
+        _solido = GetComponent<SolidoGeneral>();
 
         if(!GetComponent<MovableOutline>())
         {

@@ -89,7 +89,7 @@ public class ObjetosQueRotan : MonoBehaviour
             shadows[i].transform.position = objects_to_rotate[i].position - 2 * Vector3.forward;
             shadows[i].transform.eulerAngles = objects_to_rotate[i].eulerAngles;
 
-            if(Personaje.instance.tipo_actual == Personaje.Tipo_Personaje.normal)
+            if(Personaje.instance.tipo_actual == Personaje.tipo_movimiento.horizontal)
             {
                 shadows[i].transform.RotateAround(transform.position, Vector3.forward, ang_offset);
             }

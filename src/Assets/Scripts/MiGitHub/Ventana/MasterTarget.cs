@@ -38,7 +38,7 @@ public class MasterTarget : EtherealObject {
 
         while (!puerta_abierta) {
             yield return new WaitForSeconds(Random.Range(2f, 8f));
-            if (Personaje.instance.tipo_actual == visual.horizontal) {
+            if (Personaje.instance.tipo_actual == Personaje.tipo_movimiento.horizontal) {
                 nodo_1.DOMoveY(y_inicial1 + distancia, duracion);
                 nodo_2.DOMoveY(y_inicial2 + distancia, duracion);
                 yield return new WaitForSeconds(duracion);
@@ -111,7 +111,7 @@ public class MasterTarget : EtherealObject {
         if (onComplete_action) {
             if(abrir_estas_puertas.Length > 0) {
                 DG.Tweening.DOTween.To(() => SelectorColoresBase.instance.grayscale_value, x => SelectorColoresBase.instance.grayscale_value = x, 1f, 3f);                
-                foreach (ShapeConColor item in FindObjectsOfType<ShapeConColor>()) {
+                foreach (SolidoGeneral item in FindObjectsOfType<SolidoGeneral>()) {
                     item.SeleccionarColor();
                 }
             }

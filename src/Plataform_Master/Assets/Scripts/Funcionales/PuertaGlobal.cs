@@ -415,8 +415,8 @@ public class PuertaGlobal : MonoBehaviour {
 
                 SelectorColoresBase.instance.grayscale_value = 1;
 
-                ShapeConColor[] shapes_con_color = FindObjectsOfType<ShapeConColor>();
-                foreach(ShapeConColor _color in shapes_con_color) {
+                SolidoGeneral[] shapes_con_color = FindObjectsOfType<SolidoGeneral>();
+                foreach(SolidoGeneral _color in shapes_con_color) {
                     _color.SeleccionarColor();
                 }
 
@@ -860,7 +860,7 @@ public class PuertaGlobal : MonoBehaviour {
         _source.PlayOneShot(camera_movement);
         _camera.transform.DOMove(nueva_pos, duracion).SetEase(Ease.InOutQuart);
         LimboDoorZone ldz = GetComponent<LimboDoorZone>();
-        ldz.MostrarLineasZona();
+        ldz.MostrarLineasZona(true);
         _camera.DOOrthoSize(27, duracion);
 
 
@@ -936,7 +936,7 @@ public class PuertaGlobal : MonoBehaviour {
 
             _source.PlayOneShot(hide);
             DOTween.To(() => SelectorColoresBase.instance.scale_reference, x => SelectorColoresBase.instance.scale_reference = x, 0, hide.length);
-            FindObjectOfType<LimboController>().ChangeCutoffValue(0);
+            FindObjectOfType<LimboController>().ChangeCutoffValue(0, hide.length);
 
             yield return new WaitForSeconds(2);
 
