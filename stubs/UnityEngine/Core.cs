@@ -621,6 +621,16 @@ namespace UnityEngine
             else obj.destroyed = true;
         }
 
+        internal static void FlushDestroys()
+        {
+            while (destroy_queue.Count > 0)
+            {
+                Object o = destroy_queue[0];
+                destroy_queue.RemoveAt(0);
+                DestroyNow(o);
+            }
+        }
+
         static List<MonoBehaviour> Behaviours()
         {
             return scene_objects.Where(g => g && g.activeInHierarchy).SelectMany(g => g.components)
@@ -649,13 +659,9 @@ namespace UnityEngine
             foreach (MonoBehaviour b in Behaviours()) if (b.started && b.enabled && b.go.activeInHierarchy) Send(b, "LateUpdate");
             foreach (Coroutine co in coroutines.ToList()) if (Alive(co) && co.waiting is WaitForEndOfFrame) Advance(co);
             coroutines.RemoveAll(co => !Alive(co));
-            while (destroy_queue.Count > 0)
-            {
-                Object o = destroy_queue[0];
-                destroy_queue.RemoveAt(0);
-                DestroyNow(o);
-            }
+            FlushDestroys();
             SceneManagement.SceneManager.LoadPending();
+            FlushDestroys();
             Input.was_held.Clear();
             Input.was_held.UnionWith(Input.held);
         }

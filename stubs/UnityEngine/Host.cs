@@ -75,6 +75,7 @@ namespace UnityEngine
         {
             SceneManager.LoadScene(buildIndex);
             SceneManager.LoadPending();
+            Engine.FlushDestroys();
         }
 
         // Adds objects to the running scene, woken like a scene's objects once all exist.

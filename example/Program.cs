@@ -1,0 +1,7 @@
+// The start: does the Unity player's part for the game.
+public static class Program
+{
+    public static void Main()
+    {
+    }
+}
