@@ -10,12 +10,14 @@ using UnityStandardAssets.ImageEffects;
 
 public static partial class Scenes
 {
-    // A fresh start of the player: the save folder, the prefabs the scripts load, the build list.
+    // A fresh start of the player: the save folder (null keeps Unity's), the prefabs the scripts load, the build list.
     public static void Init(string data_path)
     {
         Host.Reset();
-        Host.persistentDataPath = data_path;
+        if (data_path != null) Host.persistentDataPath = data_path;
         Prefabs();
+        Host.AddScene(0, "Niveles/0 - Main", Menu);
+        Host.AddScene(1, "Niveles/1 - Limbo", Limbo);
     }
 
     // A new object with a component, under a parent; the component's serialized fields get Unity's defaults.
@@ -72,6 +74,13 @@ public static partial class Scenes
             Add<Kino.Mirror>(c.gameObject);
             return c.gameObject;
         });
+        Host.AddPrefab("Prefabs/Onda", () =>
+        {
+            LineRenderer l = Make<LineRenderer>("Onda");
+            for (int i = 0; i < 4; i++) Make<Transform>("Punto" + i, l.transform);
+            Add<OndaController>(l.gameObject);
+            return l.gameObject;
+        });
     }
 
     // The singletons every scene holds, in the order their Awake must run (jobs.md R1).
@@ -124,6 +133,7 @@ public static partial class Scenes
         options.volumeSlider = Make<Slider>("Volume", options.transform);
         options.resolutionSlider = Make<Slider>("Resolution", options.transform);
         options.qualitySlider = Make<Slider>("Quality", options.transform);
+        options.qualitySlider.maxValue = QualitySettings.names.Length - 1;
         options.resolution_text = Make<Text>("ResolutionText", options.transform);
         options.quality_text = Make<Text>("QualityText", options.transform);
         options.volume_text = Make<Text>("VolumeText", options.transform);

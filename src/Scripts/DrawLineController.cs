@@ -37,7 +37,7 @@ public class DrawLineController : MonoBehaviour {
 
         Vector3 last_pos = transform.GetChild(0).GetChild(transform.GetChild(0).childCount - 1).position;
 
-        point_halo.transform.DOScale(original_halo_scale, 1f);
+        if (point_halo) point_halo.transform.DOScale(original_halo_scale, 1f);
 
         for (int a = 0; a < cantidad_puntos; a++) {
             _line.numPositions = a + 1;
@@ -51,18 +51,18 @@ public class DrawLineController : MonoBehaviour {
                 previous_pos += (next_pos - previous_pos) * Time.deltaTime * velocidad;
                 _line.SetPosition(a, previous_pos);
 
-                point_halo.transform.position = previous_pos;
+                if (point_halo) point_halo.transform.position = previous_pos;
                 yield return new WaitForEndOfFrame();
 
                 velocidad *= 1.1f;
 
             }
 
-            point_halo.transform.position = next_pos;
+            if (point_halo) point_halo.transform.position = next_pos;
             _line.SetPosition(a, next_pos);
         }
 
-        point_halo.transform.DOScale(Vector3.zero, 1f);
+        if (point_halo) point_halo.transform.DOScale(Vector3.zero, 1f);
 
         if (_limboZone) {
             _limboZone.DisminuirLineaMostrando();

@@ -720,7 +720,11 @@ namespace UnityEngine.SceneManagement
             Engine.invokes.RemoveAll(i => !i.owner);
             active = e;
             Build(e.build);
-            sceneLoaded?.Invoke(ToScene(e), LoadSceneMode.Single);
+            foreach (Delegate d in sceneLoaded?.GetInvocationList() ?? new Delegate[0])
+            {
+                try { ((UnityEngine.Events.UnityAction<Scene, LoadSceneMode>)d)(ToScene(e), LoadSceneMode.Single); }
+                catch (Exception x) { Engine.LogError(x.ToString()); }
+            }
         }
 
         // Builds objects with Awake held back until all exist, then wakes them in the order they were made.

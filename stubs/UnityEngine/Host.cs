@@ -49,9 +49,10 @@ namespace UnityEngine
             Gizmos.ResetState();
         }
 
-        // A scene of the build list: its objects are made by build, with Awake held back until all exist.
+        // A scene of the build list (replacing one of the same index): its objects are made by build, with Awake held back until all exist.
         public static void AddScene(int buildIndex, string path, Action build)
         {
+            SceneManager.scenes.RemoveAll(s => s.index == buildIndex);
             SceneManager.scenes.Add(new SceneManager.Entry { index = buildIndex, path = path, build = build });
         }
 

@@ -239,7 +239,7 @@ namespace UnityEngine
             {
                 foreach (MonoBehaviour b in g.GetComponents<MonoBehaviour>())
                 {
-                    if (b.awoken && b.enabled && g.activeInHierarchy) Engine.Send(b, message, other);
+                    if (b.awoken && g.activeInHierarchy) Engine.Send(b, message, other); // disabled behaviours get trigger messages too, as in Unity
                 }
             }
         }

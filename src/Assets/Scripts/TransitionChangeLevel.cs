@@ -14,7 +14,7 @@ public class TransitionChangeLevel : MonoBehaviour
     {
         GetComponent<SpriteRenderer>().enabled = false;
 
-        if(ValoresGlobales.instance.GetNextHole() == -1 && por_defecto)
+        if((ValoresGlobales.instance.GetNextHole() == -1 && por_defecto) || ValoresGlobales.instance.GetNextHole() == hole_id)
         {
             IngresarNivel();
         }

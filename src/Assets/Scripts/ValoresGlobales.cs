@@ -180,7 +180,7 @@ public class ValoresGlobales : MonoBehaviour {
 		if (global_estado.Length == 0) //OJO AL PINO!
 		{
 			global_estado = new int[4];
-			tutoriales_estado = new int[2];
+			tutoriales_estado = new int[3];
 
 			configuracion_actual = new GameSavedData.configuracion();
 			configuracion_actual.nueva_calidad = 2;

@@ -50,6 +50,7 @@ public class Coleccionable : MonoBehaviour
             if (col.tag == "Player")
             {
                 this.on_activation = true;
+                this.already_taken = true;
                 this.StartCoroutine("Activation");
             }
         }

@@ -24,6 +24,7 @@ public class ControlParlantes : EtherealObject
     {
         if (current_index < focos.Length)
         {
+            focos[current_index].GetComponent<SpriteRenderer>().enabled = true;
             current_index++;
         }
     }

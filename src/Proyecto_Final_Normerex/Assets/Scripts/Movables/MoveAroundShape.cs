@@ -24,6 +24,12 @@ public class MoveAroundShape : ActionAroundShape
         current_shape = shape;
         position_on_configuration = current_shape.transform.position;
         points = new Vector3[cantidad_puntos];
+        float bx = 0.15f + current_shape.size.x * current_shape.transform.localScale.x;
+        float by = 0.15f + current_shape.size.y * current_shape.transform.localScale.y;
+        for (int i = 0; i < cantidad_puntos; i++)
+        {
+            points[i] = position_on_configuration + new Vector3((i % 4 == 0 || i % 4 == 3) ? -bx / 2f : bx / 2f, (i % 4 < 2) ? by / 2f : -by / 2f, 0f);
+        }
 
         ExecuteMovingAround();
     }
