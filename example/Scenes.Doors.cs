@@ -19,12 +19,12 @@ public static partial class Scenes
     public static PuertaGlobal LevelDoor(int id, Vector3 position, Transform parent = null)
     {
         PuertaGlobal door = Door("Puerta" + id, position, parent);
-        door.contenedor_indicadores = Line("Indicador" + id, position, position + Vector3.up * 4f, position + new Vector3(4f, 4f));
+        door.contenedor_indicadores = DoorLine("Indicador" + id, position, position + Vector3.up * 4f, position + new Vector3(4f, 4f));
         return door;
     }
 
     // A line to draw (DrawLineController): its first child holds the points, the last point has a child of its own.
-    public static LineRenderer Line(string name, params Vector3[] points)
+    public static LineRenderer DoorLine(string name, params Vector3[] points)
     {
         LineRenderer line = Make<LineRenderer>(name);
         line.numPositions = 0;

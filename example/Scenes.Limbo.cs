@@ -87,6 +87,7 @@ public static partial class Scenes
         limbo.puertas = puertas;
         PuertaGlobal final = FinalDoor(puertas.transform);
         var mundos = new PuertaGlobal[4];
+        // The halo the zone lines carry along as they are drawn: a prefab the scene refers to.
         GameObject halo = Host.AddPrefab("Prefabs/Detalles/HaloLinea", () => Make<SpriteRenderer>("HaloLinea").gameObject);
         for (int k = 0; k < 4; k++) mundos[k] = WorldDoor(k, puertas.transform, final, halo);
 
@@ -110,7 +111,7 @@ public static partial class Scenes
         limbo.trigger_maestro = trigger.gameObject;
     }
 
-    // A limbo door: the basic door, hidden at first, and whose details start grey.
+    // A limbo door: the basic door, hidden until the intro shows it (custom_initial_alpha 0).
     static PuertaGlobal LimboDoor(string name, float x, Transform parent)
     {
         PuertaGlobal door = Door(name, new Vector3(x, limbo_y, 0f), parent);
@@ -170,10 +171,7 @@ public static partial class Scenes
         float alto = limbo_y + 12f + k;
         zona.lines = new[] { ZoneLine("Linea" + k, door.transform, halo, inicio, new Vector3(inicio.x, alto, 0f), new Vector3(rombo.x, alto, 0f), rombo) };
 
-        if (k == 0)
-        {
-            Add<Tutorial>(door.gameObject).enabled = false;
-        }
+        if (k == 0) Add<Tutorial>(door.gameObject).enabled = false;   // tuto_index 0: white text on the black limbo
         return door;
     }
 

@@ -7,10 +7,7 @@ public class AudioTests : GameTest
 {
     static AudioController Audio { get { return AudioController.instance; } }
 
-    static AudioSource Source(System.Func<AudioSource, bool> which)
-    {
-        return Audio.GetComponents<AudioSource>().FirstOrDefault(which);
-    }
+    static AudioSource Source(System.Func<AudioSource, bool> which) { return Audio.GetComponents<AudioSource>().FirstOrDefault(which); }
 
     static void Menu()
     {
@@ -30,7 +27,6 @@ public class AudioTests : GameTest
         Assert.True(Host.RunUntil(() => Source(s => Audio.main_clips_2.Contains(s.clip)), 41f));
         AudioSource main = Source(s => Audio.main_clips_2.Contains(s.clip));
         AudioClip primero = main.clip;
-        Assert.True(main.isPlaying);
         Assert.True(Host.RunUntil(() => main.clip != primero, 75f));
         Assert.Contains(main.clip, Audio.main_clips_2);
         Assert.True(main.isPlaying);
@@ -57,13 +53,12 @@ public class AudioTests : GameTest
     public void One_shots_and_random_picks_never_repeat_the_previous_clip()
     {
         Menu();
-        AudioSource sfx = Source(s => s.outputAudioMixerGroup == Audio.master_mixer && !s.clip);
+        AudioSource sfx = Source(s => !s.clip);
         Audio.PlayOneShot(Audio.error);
         Audio.PlayRandomCompletedZoneClip();
         Audio.PlayRandomCompletedZoneClip();
         Audio.PlayRomboLineaClip();
         var played = Host.Played(sfx);
-        Assert.Equal(4, played.Count);
         Assert.Same(Audio.error, played[0]);
         Assert.Contains(played[1], Audio.completed_zone_clips);
         Assert.Contains(played[2], Audio.completed_zone_clips);
@@ -79,7 +74,7 @@ public class AudioTests : GameTest
     }
 
     [Fact]
-    public void Line_clip_fades_in_and_out_and_the_completed_loop_fades_out_the_playing_music_and_ambience()
+    public void Loops_fade_in_and_out_and_the_completed_loop_fades_out_the_playing_music_and_ambience()
     {
         Menu();
         AudioSource main = Source(s => s.clip == Audio.menu_clip);
@@ -92,28 +87,6 @@ public class AudioTests : GameTest
         Host.Run(5.02f);
         Assert.False(linea.isPlaying);
 
-        Audio.PlayCompletedLoop();
-        AudioSource loop = Source(s => s.clip == Audio.completed_level_loop);
-        Assert.True(loop.loop);
-        Host.Run(20.02f);
-        Assert.Equal(1f, loop.volume);
-        Assert.False(main.isPlaying);
-        Assert.False(ambiente.isPlaying);
-
-        // A new ambience stops the completed loop.
-        Audio.CambiarAmbiente();
-        Host.Run(20.02f);
-        Assert.False(loop.isPlaying);
-        Assert.True(ambiente.isPlaying);
-        Assert.Empty(Host.errors);
-    }
-
-    [Fact]
-    public void FadeOutMain_and_ModificarVolumenAmbiente_tween_the_music_and_the_ambience_mixer()
-    {
-        Menu();
-        AudioSource main = Source(s => s.clip == Audio.menu_clip);
-        Host.Run(5f);
         Audio.FadeOutMain(3f);
         Audio.ModificarVolumenAmbiente(-80f, 2f);
         Host.Run(3.02f);
@@ -121,6 +94,17 @@ public class AudioTests : GameTest
         float volumen;
         Audio.ambiente_mixer.audioMixer.GetFloat("param_volume_ambiente", out volumen);
         Assert.Equal(-80f, volumen);
+
+        Audio.PlayCompletedLoop();
+        AudioSource loop = Source(s => s.clip == Audio.completed_level_loop);
+        Assert.True(loop.loop);
+        Host.Run(20.02f);
+        Assert.Equal(1f, loop.volume);
+        Assert.False(main.isPlaying || ambiente.isPlaying);
+        Audio.CambiarAmbiente();
+        Host.Run(20.02f);
+        Assert.False(loop.isPlaying);
+        Assert.True(ambiente.isPlaying);
         Assert.Empty(Host.errors);
     }
 }

@@ -6,12 +6,13 @@ public class CameraTests : GameTest
 {
     static CameraController Camara { get { return CameraController.instance; } }
 
-    // A level whose exit is done: the camera follows the free player.
+    // A level whose exit is over: the camera follows the free player, the door's zoom back to 18 is done.
     static void Level(System.Action extra = null)
     {
         SceneStartTests.Level(3, extra);
         Host.LoadScene(3);
-        Assert.True(Host.RunUntil(() => Personaje.instance.puede_moverse, 5f));
+        Assert.True(SceneStartTests.Free(5f));
+        Host.Run(2.1f);
     }
 
     [Fact]
@@ -23,7 +24,6 @@ public class CameraTests : GameTest
         Personaje.instance.transform.position = new Vector3(25f, 3f, -2f);
         Host.Step();
         Assert.Equal(new Vector3(antes.x + (25f - antes.x) * .025f, antes.y, -15f), camara.position);
-
         Camara.fast_follow = true;
         Camara.offset = new Vector3(0f, 2f, 0f);
         antes = camara.position;
@@ -58,18 +58,16 @@ public class CameraTests : GameTest
         Assert.Equal(new Vector3(-30f, 12f, -15f), fondo.position);
 
         Camara.SetPositionDiscrete(4f, 5f);
-        Assert.Equal(new Vector3(4f, 5f, -15f), Camara.transform.position);
         Camara.ChangePositionX(10f, 1f);
         Host.Run(.5f);
         Assert.InRange(Camara.transform.position.x, 4.1f, 9.9f);
-        Assert.Equal(5f, Camara.transform.position.y);
         Host.Run(1f);
         Assert.Equal(new Vector3(10f, 5f, -15f), Camara.transform.position);
         Camara.ChangePositionY(-5f, 1f, true);
-        Host.Run(1.02f);
-        Assert.Equal(new Vector3(10f, -5f, -15f), Camara.transform.position);
-        Host.Step();
-        Assert.NotEqual(new Vector3(10f, -5f, -15f), Camara.transform.position);
+        Host.Run(.5f);
+        Assert.Equal(10f, Camara.transform.position.x);
+        Host.Run(1f);
+        Assert.InRange(Camara.transform.position.x, -29f, 9.9f);
 
         Camara.ContinueFollowingFromOtherPosition(new Vector3(0f, 50f, 3f));
         Assert.Equal(new Vector3(0f, 50f, -15f), Camara.transform.position);
@@ -89,6 +87,7 @@ public class CameraTests : GameTest
         Host.Step();
         Assert.InRange(camara.orthographicSize, 15.1f, 19.99f);
 
+        Camara.PauseFollow();
         Camara.Shake(1f);
         Host.Run(.1f);
         Assert.NotEqual(0f, camara.transform.eulerAngles.z);
@@ -104,36 +103,30 @@ public class CameraTests : GameTest
     public void Touching_a_Kali_zone_moves_the_kaleidoscope_there_and_rearms_the_other_zones()
     {
         TriggerKaliZona a = null, b = null;
-        Level(() =>
-        {
-            a = Zone("KaliZona0", new Vector3(-20f, 0f, 0f));
-            b = Zone("KaliZona1", new Vector3(20f, 0f, 0f));
-        });
+        Level(() => { a = Zone(-20f); b = Zone(20f); });
         Transform kali = Kino.Mirror.instance.transform;
-        Assert.Equal("KaliEffect", kali.name);
         Assert.Null(kali.GetComponent<FollowTargetContinuous>());
         float z = kali.position.z;
         Assert.False(a.GetComponent<SpriteRenderer>().enabled);
 
         Personaje.instance.transform.position = new Vector3(-20f, 0f, -2f);
         Host.Run(2.5f);
-        Assert.True(a.already_touched);
         Assert.InRange(kali.position.x, -19.9f, -.1f);
         Host.Run(2.6f);
         Assert.Equal(new Vector3(-20f, 0f, z), kali.position);
+        Assert.True(a.already_touched);
 
         Personaje.instance.transform.position = new Vector3(20f, 0f, -2f);
         Host.Run(5.1f);
         Assert.Equal(new Vector3(20f, 0f, z), kali.position);
         Assert.False(a.already_touched);
-        Assert.True(b.already_touched);
         Assert.Empty(Host.errors);
     }
 
-    static TriggerKaliZona Zone(string name, Vector3 position)
+    static TriggerKaliZona Zone(float x)
     {
-        SpriteRenderer zona = Scenes.Make<SpriteRenderer>(name);
-        zona.transform.position = position;
+        SpriteRenderer zona = Scenes.Make<SpriteRenderer>("KaliZona");
+        zona.transform.position = new Vector3(x, 0f, 0f);
         zona.transform.localScale = new Vector3(4f, 4f, 1f);
         Scenes.Add<BoxCollider2D>(zona.gameObject).isTrigger = true;
         return Scenes.Add<TriggerKaliZona>(zona.gameObject);

@@ -10,10 +10,9 @@ public class DoorsTests : GameTest
     PuertaGlobal inicial, puerta0, puerta1, puerta_nivel;
     Transform puertas;
 
-    // World 1 (jobs.md R4): the limbo at 1, the overworld at 2 with its initial door and doors 0 and 1 to levels 3 and 4.
+    // World 1 (jobs.md R4; the menu and the limbo, 0 and 1, come with Scenes.Init): the overworld at 2 with its initial door and doors 0 and 1 to levels 3 and 4.
     void World(Action more = null)
     {
-        Host.AddScene(1, "Niveles/1 - Limbo", Scenes.Limbo);
         Host.AddScene(2, "Niveles/1 - Overworld", () =>
         {
             Scenes.Rig(Initializer.type.overworld);
@@ -164,13 +163,14 @@ public class DoorsTests : GameTest
     [Fact]
     public void A_limbo_door_leads_to_its_world()
     {
-        Host.AddScene(1, "Niveles/1 - Limbo", Scenes.Limbo);
         Host.AddScene(16, "Niveles/3 - Overworld", () =>
         {
             Scenes.Rig(Initializer.type.overworld);
             Scenes.Player(Vector3.zero);
             Scenes.InitialDoor(Vector3.zero);
         });
+        Host.LoadScene(0);
+        Host.Step();
         Host.LoadScene(1);
         Assert.True(Host.RunUntil(Free, 60f));
         PuertaGlobal puerta = GameObject.Find("Puerta2").GetComponent<PuertaGlobal>();
@@ -245,6 +245,7 @@ public class DoorsTests : GameTest
         World(() => solido = Scenes.Solid(new Vector3(0f, -3f), Vector3.one));
         Returned(0, new[] { 1, 1 });
         Assert.True(Host.RunUntil(Free, 40f));
+        Assert.Equal(Vector3.one * .5f, puerta0.contenedor_indicadores.transform.GetChild(0).GetChild(2).GetChild(0).localScale);
         Assert.Equal(1f, SelectorColoresBase.instance.grayscale_value);
         Assert.Equal(new Color(.9f, .3f, .3f), solido.transform.GetChild(0).GetComponent<SpriteRenderer>().color);
         Enter(inicial);
@@ -310,7 +311,7 @@ public class DoorsTests : GameTest
     }
 
     [Fact]
-    public void The_default_hole_drops_the_player_in_a_hole_it_walks_into_leads_to_the_remembered_hole_of_the_next_level()
+    public void The_default_hole_drops_the_player_in_past_a_hole_that_ignores_it_and_a_hole_walked_into_leads_to_the_remembered_hole()
     {
         TransitionChangeLevel llegada = null;
         foreach (int i in new[] { 5, 6 })

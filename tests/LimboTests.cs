@@ -5,11 +5,8 @@ using Xunit;
 // (jobs.md J26–J28), on the limbo scene of example/Scenes.Limbo.cs.
 public class LimboTests : GameTest
 {
-    public LimboTests()
-    {
-        Host.AddScene(0, "Niveles/0 - Main", () => Scenes.Rig(Initializer.type.menu));
-        Host.AddScene(1, "Niveles/1 - Limbo", Scenes.Limbo);
-    }
+    // Scene 0 is just the menu's rig: it makes the save the limbo finds (Scenes.Init registers the limbo as scene 1).
+    public LimboTests() { Host.AddScene(0, "Niveles/0 - Main", () => Scenes.Rig(Initializer.type.menu)); }
 
     // New game from the menu (a fresh save): Menu.LoadNextLevel marks the way in and loads the next scene, the limbo.
     static void NewGame()
@@ -44,6 +41,8 @@ public class LimboTests : GameTest
         Assert.True(Host.RunUntil(Free, 40f));
         Assert.Equal(Scenes.limbo_y, Personaje.instance.transform.position.y, 3);
         Assert.False(Object.FindObjectOfType<LimboController>().rombo.gameObject.activeSelf);
+        SpriteRenderer detalle = Door("Puerta1").detalles[0].GetComponent<SpriteRenderer>();
+        Assert.Equal(0f, detalle.color.a);
         Host.SetAxis("Horizontal", 1f);
         Host.Run(1.5f);
         Assert.Equal(.1f, SelectorColoresBase.instance.scale_reference, 3);
@@ -62,6 +61,14 @@ public class LimboTests : GameTest
         Assert.Equal(Scenes.limbo_y, GameObject.Find("MuroZona1").transform.position.y, 3);
         Assert.All(new[] { "PuertaFinal", "Puerta0", "Puerta1", "Puerta2", "Puerta3" }, n => Assert.True(Door(n).activa));
         Assert.Equal(.2f, SelectorColoresBase.instance.scale_reference, 3);
+        Assert.Equal(18f, Camera.main.orthographicSize, 3);
+        Assert.Equal(1f, detalle.color.a);
+
+        Host.SetAxis("Horizontal", 1f);
+        Assert.True(Host.RunUntil(() => puerta0.GetComponent<Tutorial>().is_showing, 5f));
+        Host.SetAxis("Horizontal", 0f);
+        Host.Run(1f);
+        Assert.Equal(1f, GameObject.Find("Interface Tutorial").GetComponent<CanvasGroup>().alpha);
         Assert.Empty(Host.errors);
     }
 
@@ -107,12 +114,14 @@ public class LimboTests : GameTest
         LimboController limbo = Object.FindObjectOfType<LimboController>();
         Host.SetAxis("Horizontal", 1f);
         Host.Run(20f);
-        Assert.True(Personaje.instance.transform.position.x > 29f);
-        Assert.Equal(129f, final.transform.position.x, 3);
-        Assert.Equal(129f, GameObject.Find("BackgroundParticles").transform.position.x, 3);
-        Assert.Equal(new Vector3(200f, 0f, -10f), GameObject.Find("RandomShapes").transform.position);
+        // Past 100 units right of the centre, the centre moves 200 units right: the door, the particles, the shapes and blocks.
+        float centro = Scenes.limbo_centro + 200f;
+        Assert.True(Personaje.instance.transform.position.x > Scenes.limbo_centro + 100f);
+        Assert.Equal(centro, final.transform.position.x, 3);
+        Assert.Equal(centro, GameObject.Find("BackgroundParticles").transform.position.x, 3);
+        Assert.Equal(new Vector3(centro + 71f, 0f, -10f), GameObject.Find("RandomShapes").transform.position);
         Assert.Equal(limbo.blocks.Length, limbo.current_block);
-        Assert.All(limbo.blocks, b => Assert.True(b.gameObject.activeSelf && Mathf.Abs(b.position.x - 129f) >= 8f && Mathf.Abs(b.position.x - 129f) <= 40f));
+        Assert.All(limbo.blocks, b => Assert.True(b.gameObject.activeSelf && Mathf.Abs(b.position.x - centro) >= 8f && Mathf.Abs(b.position.x - centro) <= 40f));
         float cutoff;
         GameObject.Find("AudioBackClosingDoor").GetComponent<AudioSource>().outputAudioMixerGroup.audioMixer.GetFloat("param_cutoff", out cutoff);
         Assert.Equal(5000f, cutoff, 1);

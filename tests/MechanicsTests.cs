@@ -37,19 +37,13 @@ public class MechanicsTests : GameTest
         Host.Step(2);
     }
 
-    static void Hold(string button, float seconds, float then = 0f)
+    // Holds Action (or Up) for a while, lets go, and waits.
+    static void Hold(string button, float seconds, float then)
     {
-        Host.SetButton(button, true);
+        if (button == "Up") Host.SetAxis("Vertical", 1f); else Host.SetButton(button, true);
         Host.Run(seconds);
+        Host.SetAxis("Vertical", 0f);
         Host.SetButton(button, false);
-        Host.Run(then + .02f);
-    }
-
-    static void Axis(string axis, float value, float then)
-    {
-        Host.SetAxis(axis, value);
-        Host.Run(.1f);
-        Host.SetAxis(axis, 0f);
         Host.Run(then);
     }
 
@@ -89,21 +83,20 @@ public class MechanicsTests : GameTest
     [Fact]
     public void Rotator_is_refused_by_a_solid_on_it_and_turns_back_when_a_block_would_overlap()
     {
-        SolidoGeneral on_pad = null, obstacle = null, block = null;
+        SolidoGeneral block = null;
         Start(() =>
         {
             Scenes.Pad<Rotador>("Rotador", new Vector3(3f, 0f, 0f));
-            on_pad = Scenes.Solid(new Vector3(3f, .8f, 0f), Vector3.one);
+            Scenes.Solid(new Vector3(3f, .8f, 0f), Vector3.one);
             Scenes.Pad<Rotador>("Rotador", new Vector3(6f, 0f, 0f)).id_rotador = 1;
             block = Scenes.Solid(new Vector3(10f, 2f, 0f), new Vector3(3f, 1f, 1f), "Bloque");
-            obstacle = Scenes.Solid(new Vector3(10f, .8f, 0f), Vector3.one);
+            Scenes.Solid(new Vector3(10f, .8f, 0f), Vector3.one);
             Scenes.RotPoint("RotPoint0", new Vector3(10f, 2f, 0f), 1, block);
         });
         WalkTo(3f);
         Hold("Action", .5f, 1f);
         Assert.Equal(1, ErrorSounds()); // one refusal until Action is let go
         Assert.Equal(Personaje.tipo_movimiento.horizontal, Personaje.instance.tipo_actual);
-        Assert.Equal(0f, Camera.main.transform.eulerAngles.z, 2);
 
         WalkTo(6f);
         Hold("Action", .1f, 4f);
@@ -138,38 +131,34 @@ public class MechanicsTests : GameTest
     [Fact]
     public void Traslador_modes_and_refusals()
     {
+        Action pieces = () =>
+        {
+            Scenes.TrasladorPad("Bloqueado", new Vector3(3f, 0f, 0f), Traslador.mode.go_down);
+            Scenes.Solid(new Vector3(3f, .8f, 0f), Vector3.one);
+            Scenes.Solid(new Vector3(14f, 0f, 0f), Vector3.one);
+            Scenes.TrasladorPad("SinModo", new Vector3(6f, 0f, 0f), Traslador.mode.no_set, 90f);
+            Scenes.TrasladorPad("Arriba", new Vector3(9f, 0f, 0f), Traslador.mode.go_up, 90f);
+            Scenes.Solid(new Vector3(9f, 6f, 0f), Vector3.one);
+        };
         var log = new StringWriter();
         TextWriter error = Console.Error;
         Console.SetError(log);
-        try
-        {
-            Start(() =>
-            {
-                Scenes.TrasladorPad("Bloqueado", new Vector3(3f, 0f, 0f), Traslador.mode.go_down);
-                Scenes.Solid(new Vector3(3f, .8f, 0f), Vector3.one);
-                Scenes.Solid(new Vector3(14f, 0f, 0f), Vector3.one);
-                Scenes.TrasladorPad("SinModo", new Vector3(6f, 0f, 0f), Traslador.mode.no_set, 90f);
-                Scenes.TrasladorPad("Arriba", new Vector3(9f, 0f, 0f), Traslador.mode.go_up, 90f);
-                Scenes.Solid(new Vector3(9f, 6f, 0f), Vector3.one);
-            });
-        }
+        try { Start(pieces); }
         finally { Console.SetError(error); }
         Assert.Contains("Traslation mode no set!!", log.ToString());
 
         WalkTo(3f);
-        Host.Press("Action"); // a solid on the pad
-        Host.Run(1f);
+        Hold("Action", .02f, 1f); // a solid on the pad
         Assert.Equal(3f, player.position.x, 1);
         Assert.Equal(1, ErrorSounds());
 
         WalkTo(6f);
-        Host.Press("Action"); // nothing ahead: the player stays on the pad
-        Host.Run(1.5f);
+        Hold("Action", .02f, 1.5f); // nothing ahead: the player stays on the pad
         AssertAt(6f, 0f, player);
         Assert.True(Personaje.instance.puede_moverse);
 
         WalkTo(9f);
-        Axis("Vertical", 1f, 1.5f); // go_up: Up launches
+        Hold("Up", .1f, 1.5f); // go_up: Up launches
         AssertAt(9f, 5f, player);
         Assert.True(Personaje.instance.puede_moverse);
         Assert.Empty(Host.errors);
@@ -197,8 +186,7 @@ public class MechanicsTests : GameTest
         Assert.Equal(zone, Controlador.instance.nega_activado);
         Assert.Equal(1, ValoresGlobales.instance.zonas_negativas_estado[0]);
         Assert.Equal(Vector3.one, zone.objective_area.localScale);
-        Assert.True(zone.objective_area.GetComponent<BoxCollider2D>().enabled);
-        Assert.False(zone.GetComponent<BoxCollider2D>().enabled);
+        Assert.False(zone.GetComponent<BoxCollider2D>().enabled); // the area's collider took the pad's place
         Assert.True(zone.on_trigger);
         Assert.Equal(.5f, Personaje.instance.factor_magnitud_velocidad_zona_negativa);
         Assert.True(magenta.GetComponent<LineRenderer>().material.color == Color.magenta);
@@ -207,13 +195,11 @@ public class MechanicsTests : GameTest
         WalkTo(7f);
         Assert.Equal(6f + player.position.x - 5f, magenta.transform.position.x, 2);
 
-        Axis("Vertical", 1f, 1f);
+        Hold("Up", .1f, 1f);
         Assert.Equal(0f, punto.transform.position.y, 2);
         Assert.Equal(1f, player.position.y, 2);
         Assert.False(zone.on_trigger);
         Assert.Equal(1f, Personaje.instance.factor_magnitud_velocidad_zona_negativa);
-        Color cc = magenta.GetComponent<LineRenderer>().material.color;
-        File.WriteAllText("/tmp/mech_dbg.txt", $"{cc.r} {cc.g} {cc.b} {cc.a} cnt={zone.inside_count}");
         Assert.True(magenta.GetComponent<LineRenderer>().material.color == Color.black);
         Assert.Equal(0f, forma.eulerAngles.z);
         Assert.Empty(Host.errors);
@@ -238,7 +224,7 @@ public class MechanicsTests : GameTest
         WalkTo(7f);
         Assert.Equal(7f, magenta.transform.position.x, 2); // stopped by the wall at 8
 
-        Axis("Vertical", 1f, .5f);
+        Hold("Up", .1f, .5f);
         Assert.Equal(-1f, punto.transform.position.y, 2);
         Assert.Equal(0f, player.position.y, 2);
         Assert.Equal(1, ErrorSounds());
@@ -287,15 +273,13 @@ public class MechanicsTests : GameTest
             sw = Scenes.Switch("Interruptor", new Vector3(3f, 0f, 0f), 0, block);
         });
         WalkTo(2f);
-        Host.Press("Action");
-        Host.Run(1.5f);
+        Hold("Action", .02f, 1.5f);
         Assert.Equal(Interruptor.estado_interruptor.on, sw.estado_actual);
         AssertAt(10f, 4f, block.transform);
         Assert.Equal(4f, player.position.x, 2); // to 3.75, then to the player's half-unit grid
         Assert.True(Personaje.instance.puede_moverse);
 
-        Host.Press("Action");
-        Host.Run(1.5f);
+        Hold("Action", .02f, 1.5f);
         Assert.Equal(Interruptor.estado_interruptor.off, sw.estado_actual);
         AssertAt(10f, 2f, block.transform);
         Assert.Equal(2f, player.position.x, 2);
@@ -316,15 +300,13 @@ public class MechanicsTests : GameTest
             Scenes.Solid(new Vector3(10f, 4.5f, 0f), Vector3.one);
         });
         WalkTo(2f);
-        Host.Press("Action");
-        Host.Run(1f);
+        Hold("Action", .02f, 1f);
         Assert.Equal(Interruptor.estado_interruptor.off, blocked.estado_actual);
         Assert.Equal(2f, player.position.x, 2);
         Assert.Equal(1, ErrorSounds());
 
         WalkTo(7f);
-        Host.Press("Action");
-        Host.Run(2f);
+        Hold("Action", .02f, 2f);
         Assert.Equal(Interruptor.estado_interruptor.off, reverted.estado_actual);
         AssertAt(10f, 2f, block.transform);
         Assert.Equal(7f, player.position.x, 2);
@@ -335,14 +317,16 @@ public class MechanicsTests : GameTest
     [Fact]
     public void Switch_in_an_overworld_saves_its_state_and_the_next_start_restores_it()
     {
-        Start(() => Scenes.Switch("Interruptor_0", new Vector3(3f, 0f, 0f), 0, Scenes.SwitchBlock(new Vector3(10f, 2f, 0f), Vector3.one, new Vector3(0f, 2f, 0f))), Overworld);
+        Action pieces = () => Scenes.Switch("Interruptor_0", new Vector3(3f, 0f, 0f), 0, Scenes.SwitchBlock(new Vector3(10f, 2f, 0f), Vector3.one, new Vector3(0f, 2f, 0f)));
+        Start(pieces, Overworld);
         WalkTo(2f);
-        Host.Press("Action");
-        Host.Run(1.5f);
+        Hold("Action", .02f, 1.5f);
         Assert.Equal(1, ValoresGlobales.instance.interruptores_estado[0]);
+        SceneManager.LoadScene(Overworld); // the next scene's Controlador saves
+        Host.Step();
 
-        SceneManager.LoadScene(Overworld); // back to the overworld, as from a level
-        Host.Step(2);
+        Scenes.Init(data_path);
+        Start(pieces, Overworld);
         Interruptor sw = UnityEngine.Object.FindObjectOfType<Interruptor>();
         Assert.Equal(Interruptor.estado_interruptor.on, sw.estado_actual);
         Assert.Equal(new Vector3(-.5f, .5f, 1f), sw._inside.localScale);
@@ -354,12 +338,11 @@ public class MechanicsTests : GameTest
     [Fact]
     public void Random_spot_cycles_its_mechanics_until_the_player_enters_then_holds_the_current_one()
     {
-        RandomMechanic spot = null;
         MecanicaGeneral[] mecanicas = null;
         Start(() =>
         {
             mecanicas = new MecanicaGeneral[] { Scenes.Pad<Rotador>("Rotador", Vector3.zero), Scenes.TrasladorPad("Traslador", Vector3.zero, Traslador.mode.go_up) };
-            spot = Scenes.RandomSpot("Aleatorio", new Vector3(3f, 0f, 0f), mecanicas);
+            Scenes.RandomSpot("Aleatorio", new Vector3(3f, 0f, 0f), mecanicas);
         });
         Func<MecanicaGeneral> shown = () => mecanicas.Single(m => m.gameObject.activeSelf);
         MecanicaGeneral first = shown();

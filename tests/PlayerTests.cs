@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -233,6 +232,12 @@ public class PlayerTests : GameTest
         Host.Run(1f);
         Assert.Equal(1f, grupo.alpha, 3);
         Assert.Equal(Color.black, grupo.transform.GetChild(0).GetComponent<Text>().color);
+        Hold("Horizontal", -1f, 20);
+        Host.Run(.6f);
+        Assert.Equal(0f, grupo.alpha, 3);
+        Host.SetAxis("Horizontal", 1f);
+        Host.Run(1f);
+        Assert.Equal(1f, grupo.alpha, 3);
 
         Press("Action");
         Host.Run(.6f);

@@ -133,7 +133,7 @@ public class SaveTests : GameTest
         Host.LoadScene(2);
         GameSavedData data = Read(SaveFile);
         Assert.Equal((2, -1), (data.last_saved_level, data.id_puerta));
-        Assert.Equal((2, 2, 1, 2), (data.puertas_estado.Length, data.puertas_ya_visitadas.Length, data.triggers_estado.Length, data.zonas_estado.Length));
+        Assert.Equal((2, 2, 2, 2), (data.puertas_estado.Length, data.puertas_ya_visitadas.Length, data.triggers_estado.Length, data.zonas_estado.Length));
         Assert.Equal((1, 1, 1, 1), (data.objetos_trasladados.Length, data.pos_objeto_rotado.Length, data.interruptores_estado.Length, data.zonas_negativas_estado.Length));
         Assert.True(Object.FindObjectOfType<Interruptor>().showing);
         Assert.True(Object.FindObjectOfType<BloqueNegativo>().showing);

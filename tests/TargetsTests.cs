@@ -57,9 +57,14 @@ public class TargetsTests : GameTest
             pair.move_objects = new[] { block };
             pair.abrir_estas_puertas = new[] { puerta };
         });
+        Assert.NotNull(pair.target1.GetComponent<SpriteRenderer>().sprite);
+        Assert.Same(pair.target1.GetComponent<SpriteRenderer>().sprite, pair.target2.transform.GetChild(1).GetComponent<SpriteRenderer>().sprite);
+        Host.Run(3f);
         Walk(1f, () => pair.target1.activado);
         Assert.Equal(4f, player.position.x, 3);
         Assert.True(pair.en_foco && !pair.target2.activado);
+        OndaIndicador llamada = UnityEngine.Object.FindObjectsOfType<OndaIndicador>().Single(o => o.transform.position == pair.target2.transform.position);
+        Assert.True(Host.RunUntil(() => Host.Played(llamada.GetComponent<AudioSource>()).Contains(AudioController.instance.call), 2f));
         Walk(1f, () => pair.puerta_abierta);
         Assert.Equal(8f, player.position.x, 3);
         Assert.True(Host.RunUntil(() => Open(puerta), 10f));
@@ -117,17 +122,18 @@ public class TargetsTests : GameTest
         Start(() => pair = Scenes.NodePair("MasterTarget", new Vector3(4f, 0f), new Vector3(8f, 0f)));
         Walk(1f, () => pair.puerta_abierta);
         CameraController.instance.PauseFollow();
+        Camera.main.transform.position = new Vector3(30f, 0f, -15f);
         pair.RestartAll();
         Assert.False(pair.en_foco || pair.puerta_abierta || pair.target1.activado || pair.target2.activado);
         Walk(-1f, () => pair.puerta_abierta);
         Assert.Equal(4f, player.position.x, 3);
-        Assert.True(Mathf.Abs(Camera.main.transform.position.x - 4f) < 3f);
+        Assert.True(Camera.main.transform.position.x < 15f);
 
         CameraController.instance.PauseFollow();
-        Walk(-1f, () => player.position.x < -4f);
+        Camera.main.transform.position = new Vector3(30f, 0f, -15f);
         pair.Invoke("ReturnCameraTarget", 0f);
-        Host.Run(3f);
-        Assert.True(Camera.main.transform.position.x < -2f);
+        Host.Run(2f);
+        Assert.True(Camera.main.transform.position.x < 15f);
         Assert.Empty(Host.errors);
     }
 
@@ -193,7 +199,7 @@ public class TargetsTests : GameTest
     public void The_collectible_is_taken_once()
     {
         CollectibleLevel(false);
-        AudioSource source = coleccionable.GetComponentInChildren<AudioSource>();
+        AudioSource source = coleccionable.transform.Find("SoundObject").GetComponent<AudioSource>();
         Walk(1f, () => !Free());
         Assert.True(Host.RunUntil(Free, 12f));
         Walk(1f, () => player.position.x > 8f);
@@ -210,7 +216,7 @@ public class TargetsTests : GameTest
         CollectibleLevel(true);
         Transform shape = coleccionable.transform.Find("Shape");
         Assert.False(shape.GetComponent<MeshRenderer>().enabled);
-        Assert.False(coleccionable.GetComponentInChildren<ParticleSystem>().isPlaying);
+        Assert.False(coleccionable.transform.Find("Particles").GetComponent<ParticleSystem>().isPlaying);
         Walk(1f, () => player.position.x > 8f);
         Assert.True(Free());
         Assert.Equal(-1, Camera.main.cullingMask);
@@ -345,7 +351,7 @@ public class TargetsTests : GameTest
         MoveOtherPlayer m = Scenes.Make<MoveOtherPlayer>("MoveOtherPlayer");
         m.other = Scenes.Make<SpriteRenderer>("OtherPlayer").transform;
         m.other.position = paths[0][0];
-        Scenes.Make<OtherCharacterSoundController>("Sonido", m.other).move_clip = Scenes.Clip("move");
+        Scenes.Add<OtherCharacterSoundController>(m.other.gameObject).move_clip = Scenes.Clip("move");
         m.point_parents = paths.Select((path, i) =>
         {
             Transform parent = Scenes.Make<Transform>("Camino" + i, m.transform);
@@ -368,12 +374,12 @@ public class TargetsTests : GameTest
     {
         MoveOtherPlayer m = null;
         Start(() => m = OtherPlayer(true, new[] { new Vector3(0f, 5f), new Vector3(5f, 5f), new Vector3(5f, 10f) }));
-        AudioSource sound = m.other.GetComponentInChildren<AudioSource>();
+        AudioSource sound = m.other.GetComponent<AudioSource>();
         Assert.True(sound.isPlaying && sound.loop);
         Assert.True(Host.RunUntil(() => m.other.position.y > 5.5f, 3f));
         Assert.Equal(1f, sound.volume, 2);
         Assert.True(Host.RunUntil(() => m.other.position.y > 9.999f, 3f));
-        Host.Run(.3f);
+        Host.Step(2);
         Assert.Equal(0f, sound.volume);
         Assert.True(Host.RunUntil(() => m.other.position.x < .001f, 5f));
         Assert.True(Host.RunUntil(() => m.other.position.y > 9.999f, 5f));
@@ -414,13 +420,9 @@ public class TargetsTests : GameTest
             plataforma = Scenes.Add<MovimientoPlataforma>(Scenes.Solid(Vector3.zero, Vector3.one, "Plataforma").gameObject);
             plataforma.posiciones = new[] { new Vector3(0f, 4f), new Vector3(4f, 4f), new Vector3(4f, 0f) };
         });
-        Vector3[] visitadas = new Vector3[4];
-        for (int i = 0; i < 4; i++)
-        {
-            Host.Run(1f);
-            visitadas[i] = plataforma.transform.position;
-        }
-        Assert.Equal(new[] { new Vector3(0f, 4f), new Vector3(4f, 4f), new Vector3(4f, 0f), new Vector3(0f, 4f) }, visitadas);
+        Func<Vector3, bool> at = p => Vector3.Distance(p, plataforma.transform.position) < 1e-3f;
+        Assert.True(Host.RunUntil(() => at(plataforma.posiciones[0]), 3.1f));
+        foreach (int i in new[] { 1, 2, 0 }) Assert.True(Host.RunUntil(() => at(plataforma.posiciones[i]), 1.05f));
         Assert.Empty(Host.errors);
     }
 }

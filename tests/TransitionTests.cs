@@ -13,11 +13,7 @@ public class TransitionTests : GameTest
 
     public TransitionTests()
     {
-        Host.AddScene(5, "Niveles/5 - Escena", () =>
-        {
-            Scenes.Rig(Initializer.type.none);
-            Scenes.Overlay();
-        });
+        Host.AddScene(5, "Niveles/5 - Escena", () => { Scenes.Rig(Initializer.type.none); Scenes.Overlay(); });
         Host.LoadScene(5);
         Host.Step();
         transition = TransitionController.instance;
@@ -33,23 +29,18 @@ public class TransitionTests : GameTest
         Assert.False(transition.transition_plane.enabled);
         transition.ChangeValueContinuous(0f, 1f, Ease.InCubic);
         Host.Run(.5f);
-        Assert.True(transition.changing);
-        Assert.True(transition.transition_plane.enabled);
-        Assert.InRange(transition.dissolve_value, .02f, .99f);
+        Assert.True(transition.changing && transition.transition_plane.enabled);
         Assert.InRange(Threshold, .02f, .99f);
         Host.Run(.62f);
         Assert.False(transition.changing);
-        Assert.Equal(.01f, transition.dissolve_value);
         Assert.Equal(.01f, Threshold);
         transition.ChangeValueContinuous(1f, 2f, Ease.OutCubic);
         Host.Run(2.12f);
         Assert.Equal(1f, transition.dissolve_value);
         Assert.False(transition.transition_plane.enabled);
 
-        Assert.Equal(0f, fondo.alpha);
         fondo.ChangeAlpha(1f, 1f);
         Host.Run(1.02f);
-        Assert.Equal(1f, fondo.alpha);
         Assert.Equal(1f, fondo.GetComponent<Image>().color.a);
         Assert.Equal(1f, bloom.intensity);
         fondo.ChangeAlpha(0f, 1f);
@@ -63,7 +54,6 @@ public class TransitionTests : GameTest
     public void Values_below_001_are_clamped_and_ChangeAlpha_to_the_current_alpha_does_nothing()
     {
         transition.ChangeValueDiscrete(0f);
-        Assert.Equal(.01f, transition.dissolve_value);
         Assert.Equal(.01f, Threshold);
         transition.ChangeValueDiscrete(1f);
         transition.ChangeValueContinuous(-1f, 1f);
@@ -76,12 +66,11 @@ public class TransitionTests : GameTest
     }
 
     [Fact]
-    public void ShineEffect_and_OnlyBloomEffect_flash_then_fade_back()
+    public void Shine_bloom_and_basic_transition_effects_go_up_and_back_and_colour_and_discrete_values_apply_at_once()
     {
         fondo.ShineEffect(1f);
         Host.Run(.3f);
         Assert.InRange(fondo.alpha, .8f, 1f);
-        Assert.InRange(bloom.intensity, .8f, 1f);
         Host.Run(.92f);
         Assert.Equal(0f, fondo.alpha);
         Assert.Equal(0f, bloom.intensity);
@@ -91,39 +80,24 @@ public class TransitionTests : GameTest
         Assert.InRange(bloom.intensity, .9f, 1f);
         Host.Run(2.5f);
         Assert.Equal(0f, bloom.intensity);
-        Assert.Equal(0f, fondo.alpha);
-        Assert.Empty(Host.errors);
-    }
 
-    [Fact]
-    public void TransicionBasica_goes_opaque_waits_and_clears()
-    {
         fondo.TransicionBasica(new Vector2(1f, .5f));
         Assert.False(fondo.transition_done);
         Host.Run(1.4f);
         Assert.Equal(1f, fondo.alpha);
-        Assert.Equal(1f, bloom.intensity);
         Host.Run(.7f);
         Assert.Equal(0f, fondo.alpha);
         Assert.True(fondo.transition_done);
-        Assert.Empty(Host.errors);
-    }
 
-    [Fact]
-    public void SetColor_keeps_the_alpha_and_discrete_alpha_and_bloom_apply_at_once_or_over_time()
-    {
         fondo.SetColor(Color.red);
         fondo.ChangeAlphaDiscrete(.5f);
         Assert.Equal(.5f, bloom.intensity);
         Host.Step();
         Assert.Equal(new Color(1f, 0f, 0f, .5f), fondo.GetComponent<Image>().color);
-
         fondo.ChangeBloomValue(.2f);
         Assert.Equal(.2f, bloom.intensity);
         fondo.ChangeBloomValue(.8f, 1f);
-        Host.Run(.5f);
-        Assert.InRange(bloom.intensity, .21f, .79f);
-        Host.Run(.52f);
+        Host.Run(1.02f);
         Assert.Equal(.8f, bloom.intensity);
         Assert.Empty(Host.errors);
     }

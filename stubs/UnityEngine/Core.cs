@@ -699,9 +699,11 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(int sceneBuildIndex) { Request(scenes.FirstOrDefault(s => s.index == sceneBuildIndex), sceneBuildIndex.ToString()); }
 
+        // By path, by name, or by the name after the build list's number ("Niveles/0 - Main" answers "Main" too).
         public static void LoadScene(string sceneName)
         {
-            Request(scenes.FirstOrDefault(s => s.path == sceneName) ?? scenes.FirstOrDefault(s => ToScene(s).name == sceneName), sceneName);
+            Request(scenes.FirstOrDefault(s => s.path == sceneName) ?? scenes.FirstOrDefault(s => ToScene(s).name == sceneName)
+                ?? scenes.FirstOrDefault(s => ToScene(s).name.EndsWith(" - " + sceneName)), sceneName);
         }
 
         static void Request(Entry e, string what)

@@ -205,6 +205,8 @@ namespace UnityEngine
         internal static void SendTriggers()
         {
             List<Collider2D> all = Colliders(~0).ToList();
+            Shape[] shapes = all.Select(ShapeOf).ToArray();
+            Rigidbody2D[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < all.Count; i++)
             {
@@ -212,9 +214,9 @@ namespace UnityEngine
                 {
                     Collider2D a = all[i], b = all[j];
                     if (!a.isTrigger && !b.isTrigger || a.gameObject == b.gameObject) continue;
-                    Rigidbody2D ra = a.attachedRigidbody;
-                    if (ra && ra == b.attachedRigidbody) continue;
-                    if (Overlap(ShapeOf(a), ShapeOf(b))) now.Add((a, b));
+                    if (bodies[i] && bodies[i] == bodies[j]) continue;
+                    if ((shapes[i].center - shapes[j].center).magnitude > shapes[i].half.magnitude + shapes[j].half.magnitude) continue;
+                    if (Overlap(shapes[i], shapes[j])) now.Add((a, b));
                 }
             }
             foreach (var pair in now) Message(pair, touching.Contains(pair) ? "OnTriggerStay2D" : "OnTriggerEnter2D");

@@ -80,7 +80,7 @@ namespace UnityEngine
                 }
                 return slot;
             }
-            set { slot = value; instanced = true; }
+            set { slot = value; instanced = false; }
         }
     }
 

@@ -65,6 +65,7 @@ public class CameraController : MonoBehaviour {
         if(duration <= 0)
         {
             transform.position = new_position;
+            followers = FindObjectsOfType<FollowCamera>();
             for (int i = 0; i < followers.Length; i++)
             {
                 followers[i].transform.position = new_position;

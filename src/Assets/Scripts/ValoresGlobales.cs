@@ -225,7 +225,7 @@ public class ValoresGlobales : MonoBehaviour {
 
             puertas_ya_visitadas = new int[puertas_estado.Length];
 
-            triggers_estado = new int[(GameObject.FindObjectsOfType<PuertaTrigger>()).Length];
+            triggers_estado = new int[puertas_estado.Length];
 
             zonas_estado = new int[(GameObject.FindObjectsOfType<ControlZona>()).Length];
 

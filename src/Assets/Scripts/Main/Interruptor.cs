@@ -41,6 +41,7 @@ public class Interruptor : MecanicaGeneral
         base.Awake();
         _right = transform.FindChild("inside").FindChild("right_circle");
         _left = transform.FindChild("inside").FindChild("left_circle");
+        initial_size = _inside.localScale;
         Personaje.OnRotate += RotateTrigger;
         ValoresGlobales.OnAfterCheckSave += CheckInitialState;
     }
