@@ -14,10 +14,9 @@ public static partial class Scenes
     }
 
     // A mechanic pad: its trigger box, its "inside" and "outline" sprites.
-    public static T Pad<T>(string name, Vector3 position, Transform parent = null) where T : MecanicaGeneral
+    public static T Pad<T>(string name, Vector3 position) where T : MecanicaGeneral
     {
         var go = new GameObject(name);
-        if (parent) go.transform.parent = parent;
         go.transform.position = position;
         Add<BoxCollider2D>(go).isTrigger = true;
         T m = Add<T>(go);

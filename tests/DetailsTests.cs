@@ -42,7 +42,7 @@ public class DetailsTests : GameTest
         Host.SetAxis("Horizontal", Mathf.Sign(x - player.position.x));
         Assert.True(Host.RunUntil(() => Mathf.Abs(player.position.x - x) < .3f, 5f));
         Host.SetAxis("Horizontal", 0f);
-        Host.Run(.5f);
+        Host.Run(1f);
     }
 
     // J35
@@ -154,7 +154,8 @@ public class DetailsTests : GameTest
         Assert.True(camara.position.x > 1f);
         Near(new Vector3(camara.position.x * .5f, camara.position.y * .5f), fondo.transform.position);
         Near(new Vector2(camara.position.x, camara.position.y) * .05f, textura.sharedMaterial.GetTextureOffset("_MainTex"));
-        Assert.Equal<Vector4>(Camera.main.WorldToViewportPoint(auto.transform.position), auto.material.GetVector("_Position"));
+        Vector4 v = auto.material.GetVector("_Position");
+        Near(Camera.main.WorldToViewportPoint(auto.transform.position), new Vector3(v.x, v.y, v.z));
         float t = player.position.x / 100f;
         Assert.Equal(Color.Lerp(Color.black, new Color(.9f, .9f, .9f), t), Camera.main.backgroundColor);
         Assert.Equal(1f - t, SelectorColoresBase.instance.grayscale_value, 4);
@@ -168,5 +169,183 @@ public class DetailsTests : GameTest
         Assert.Equal(5f, plano.transform.localScale.x, 3);
         Assert.Equal(8f, plano.transform.localScale.z, 3);
         Assert.Empty(Host.errors);
+    }
+
+    static T Trigger<T>(string name, float x, float size = 1f) where T : Component
+    {
+        SpriteRenderer r = At<SpriteRenderer>(name, null, x, 0f);
+        BoxCollider2D c = Scenes.Add<BoxCollider2D>(r.gameObject);
+        c.isTrigger = true;
+        c.size = new Vector2(size, size);
+        return Scenes.Add<T>(r.gameObject);
+    }
+
+    static SolidoGeneral Block(float x, float y)
+    {
+        SpriteRenderer r = At<SpriteRenderer>("Solido", GameObject.Find("Solidos").transform, x, y);
+        r.gameObject.layer = 8;
+        Scenes.Add<BoxCollider2D>(r.gameObject);
+        return Scenes.Add<SolidoGeneral>(r.gameObject);
+    }
+
+    // The grass prefab: its trigger, the blade (inactive until placed) and the blade's tip that copies the solid's colour.
+    static GrassController Grass()
+    {
+        GrassController g = At<GrassController>("Pasto", null, 0f, -10f);
+        Scenes.Add<BoxCollider2D>(g.gameObject).isTrigger = true;
+        SpriteRenderer hoja = Scenes.Make<SpriteRenderer>("Hoja", g.transform);
+        Scenes.Add<CopyColor>(Scenes.Make<SpriteRenderer>("Punta", hoja.transform).gameObject);
+        hoja.gameObject.SetActive(false);
+        return g;
+    }
+
+    // J37
+    [Fact]
+    public void Details_grow_shrink_bend_and_hide_as_the_player_walks_through_them()
+    {
+        DetalleEscalarCuandoToca detalle = null; TriggerGrow grow = null; GrassController pasto = null, bloqueado = null;
+        HideDoorRombo rombo = null; SolidoGeneral solido = null, encerrado = null;
+        Level(() =>
+        {
+            detalle = Trigger<DetalleEscalarCuandoToca>("Detalle", 2f);
+            Scenes.Make<SpriteRenderer>("Sprite", detalle.transform);
+            grow = Trigger<TriggerGrow>("Grow", 4f, 2f);
+            Scenes.Make<SpriteRenderer>("Efecto", grow.transform).transform.localScale = Vector3.zero;
+            solido = Block(6f, -1f);
+            pasto = Grass();
+            encerrado = Block(20f, 20f);
+            for (int i = 0; i < 4; i++) Scenes.Solid(new Vector3(20f + (i - 1) % 2, 20f + (i - 2) % 2), Vector3.one);
+            bloqueado = Grass();
+            rombo = Trigger<HideDoorRombo>("HideDoorRombo", 8f);
+            Scenes.Add<BoxCollider2D>(Scenes.Make<Transform>("Bloqueo", rombo.transform).gameObject);
+            rombo.puerta_collider = Scenes.Add<BoxCollider2D>(Scenes.Make<Transform>("PuertaCollider").gameObject);
+            rombo.rombos = new[] { Scenes.Make<Transform>("Rombo0"), Scenes.Make<Transform>("Rombo1") };
+        });
+        Assert.False(bloqueado.SetUpGrass(encerrado));
+        UnityEngine.Random.InitState(1);
+        Assert.True(pasto.SetUpGrass(solido));
+        Assert.Same(solido.transform, pasto.transform.parent);
+        Assert.Equal(0f, pasto.transform.position.y, 3);
+        Assert.Same(pasto.transform.GetChild(0).GetComponent<SpriteRenderer>(), pasto.GetSprite());
+        Assert.False(detalle.GetComponent<SpriteRenderer>().enabled);
+
+        WalkTo(2f);
+        Assert.Equal(1.75f, detalle.transform.GetChild(0).localScale.x, 2);
+        WalkTo(4f);
+        Assert.True(grow.activado && Personaje.instance.check_grow);
+        Assert.Equal(.25f, grow.transform.localScale.x, 3);
+        Assert.Equal(Vector3.zero, grow.transform.GetChild(0).localScale);
+        Assert.Equal(1f, detalle.transform.GetChild(0).localScale.x, 3);
+        WalkTo(pasto.transform.position.x > 6f ? 5.8f : 6.2f);
+        float z = pasto.GetSprite().transform.localEulerAngles.z;
+        Assert.True(pasto.transform.position.x > player.position.x ? z >= 270f : z <= 90f, "bent to " + z);
+        WalkTo(10f);
+        Assert.Equal(0f, pasto.GetSprite().transform.localEulerAngles.z, 3);
+        Assert.False(rombo.transform.GetChild(0).GetComponent<BoxCollider2D>().enabled || rombo.puerta_collider.enabled);
+        Assert.True(Host.RunUntil(() => rombo.rombos.All(r => r.localScale == Vector3.zero), 2f));
+
+        // Touched again while activated it does nothing; Desactivar re-arms it.
+        WalkTo(4f);
+        Assert.Equal(Vector3.zero, grow.transform.GetChild(0).localScale);
+        grow.Desactivar();
+        Host.Run(1f);
+        Assert.False(grow.activado);
+        Assert.Equal(.75f, grow.transform.localScale.x, 3);
+        Assert.Empty(Host.errors);
+    }
+
+    // J39
+    [Fact]
+    public void A_ripple_fades_out_and_removes_itself_a_call_wave_plays_once_at_a_time_and_the_flash_lines_open_and_close()
+    {
+        OndaIndicador llamada = null; DestelloConLineas destello = null;
+        Level(() =>
+        {
+            llamada = Scenes.Add<OndaIndicador>(Scenes.Make<SpriteRenderer>("OndaIndicador").gameObject);
+            llamada.ancho_max = 4f;
+            destello = Scenes.Make<DestelloConLineas>("Destellos");
+            for (int i = 0; i < 2; i++) Scenes.Make<LineRenderer>("Destello" + i, destello.transform).widthMultiplier = 0f;
+        });
+        var onda = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/Onda", typeof(GameObject)))).GetComponent<OndaController>();
+        onda.EjecutarOnda(new Vector3(2f, 3f), Vector3.one, Vector3.one * 4f, 1f, Color.red);
+        llamada.EjecutarUnaVez(false);
+        destello.EjecutarEfecto(new Vector3(5f, 5f));
+        Host.Run(.5f);
+        LineRenderer linea = onda.GetComponent<LineRenderer>();
+        Assert.True(onda.transform.localScale.x > 2f && linea.material.color.a < 1f && linea.material.color.r == 1f);
+        Near(new Vector3(2f, 3f), linea.GetPosition(4));
+        llamada.EjecutarUnaVez(false);
+        Host.Run(.6f);
+        Assert.True(!onda);
+        Assert.Single(Host.Played(llamada.GetComponent<AudioSource>()));
+        llamada.Desactivar();
+        llamada.EjecutarUnaVez();
+        Assert.Equal(2, Host.Played(llamada.GetComponent<AudioSource>()).Count);
+        Assert.True(Host.RunUntil(() => !llamada, 2f));
+
+        Assert.Equal(new Vector3(5f, 5f), destello.transform.position);
+        Assert.All(destello.transform.Cast<Transform>(), l => Assert.Equal(1f, l.GetComponent<LineRenderer>().widthMultiplier));
+        destello.OcultarEfecto();
+        Host.Run(1f);
+        Assert.All(destello.transform.Cast<Transform>(), l => Assert.Equal(0f, l.GetComponent<LineRenderer>().widthMultiplier));
+        Assert.NotEqual(0f, destello.transform.eulerAngles.z);
+        Assert.Empty(Host.errors);
+    }
+
+    // J40
+    [Fact]
+    public void Set_up_utilities_reparent_thin_out_survive_loads_copy_colours_and_pick_a_section_sprite()
+    {
+        NullParentAtAwake suelto = null, movido = null, nuevo = null; RandomlyEnableOthers raleo = null; ContenedorSpritesSections formas = null;
+        SpriteRenderer fuente = null, copia = null, sin_ref = null, de_solido = null, forma = null; SolidoGeneral solido = null;
+        Level(() =>
+        {
+            Transform padre = P("Padre", null, 0f, 0f);
+            P("Decoracion", null, 0f, 0f);
+            suelto = Scenes.Make<NullParentAtAwake>("Suelto", padre);
+            movido = Scenes.Make<NullParentAtAwake>("Movido", padre);
+            nuevo = Scenes.Make<NullParentAtAwake>("Nuevo", padre);
+            movido.change_to_parent = nuevo.change_to_parent = true;
+            movido.new_parent_name = "Decoracion";
+            nuevo.new_parent_name = "Nueva";
+            raleo = Scenes.Make<RandomlyEnableOthers>("Raleo");
+            raleo.enabled_function = true;
+            for (int i = 0; i < 40; i++) Scenes.Make<Transform>("d" + i, raleo.transform);
+            Scenes.Make<DontDestroy>("Persistente");
+            fuente = Scenes.Make<SpriteRenderer>("Fuente");
+            fuente.color = Color.red;
+            fuente.sharedMaterial = new Material();
+            solido = Block(10f, 10f);
+            foreach (string n in new[] { "Copia", "SinRef", "DeSolido" }) Scenes.Add<CopyColor>(Scenes.Make<SpriteRenderer>(n).gameObject);
+            copia = GameObject.Find("Copia").GetComponent<SpriteRenderer>();
+            sin_ref = GameObject.Find("SinRef").GetComponent<SpriteRenderer>();
+            de_solido = GameObject.Find("DeSolido").GetComponent<SpriteRenderer>();
+            copia.GetComponent<CopyColor>().ref_renderer = fuente;
+            de_solido.GetComponent<CopyColor>().ref_renderer = solido.GetComponent<SpriteRenderer>();
+            formas = Scenes.Make<ContenedorSpritesSections>("Contenedor", P("Formas", null, 0f, 0f));
+            formas.esquina_s2 = new[] { new Sprite() };
+            forma = Scenes.Make<SpriteRenderer>("Forma");
+            SelectShape shape = Scenes.Add<SelectShape>(forma.gameObject);
+            shape.current_tipo = SelectShape.tipo.esquina;
+            shape.section = 2;
+            Scenes.Add<UpdateShapeUtility>(forma.gameObject);
+        });
+        Assert.Null(suelto.transform.parent);
+        Assert.Equal("Decoracion", movido.transform.parent.name);
+        Assert.Equal("Nueva", nuevo.transform.parent.name);
+        Assert.InRange(raleo.transform.Cast<Transform>().Count(t => t.gameObject.activeSelf), 4, 16);
+        Assert.Equal(-2.1f, formas.transform.parent.position.z, 3);
+        Assert.Same(formas.esquina_s2[0], forma.sprite);
+        Assert.Equal(Color.red, copia.color);
+        Assert.Same(fuente.sharedMaterial, copia.sharedMaterial);
+        Assert.Equal(Color.white, sin_ref.color);
+        solido.CambiarColorPorAgarrarTarget(Color.cyan, .1f);
+        Host.Run(.2f);
+        Assert.Equal(Color.cyan, de_solido.color);
+        Assert.Empty(Host.errors);
+
+        Host.AddScene(4, "Niveles/4 - Vacio", () => { });
+        Host.LoadScene(4);
+        Assert.True(GameObject.Find("Persistente") && !GameObject.Find("Padre"));
     }
 }

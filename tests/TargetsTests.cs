@@ -59,10 +59,13 @@ public class TargetsTests : GameTest
         });
         Assert.NotNull(pair.target1.GetComponent<SpriteRenderer>().sprite);
         Assert.Same(pair.target1.GetComponent<SpriteRenderer>().sprite, pair.target2.transform.GetChild(1).GetComponent<SpriteRenderer>().sprite);
+        SpriteRenderer color = solido.transform.GetChild(0).GetComponent<SpriteRenderer>();
+        Color antes = color.color;
         Host.Run(3f);
         Walk(1f, () => pair.target1.activado);
         Assert.Equal(4f, player.position.x, 3);
         Assert.True(pair.en_foco && !pair.target2.activado);
+        Assert.NotEqual(antes, color.color);
         OndaIndicador llamada = UnityEngine.Object.FindObjectsOfType<OndaIndicador>().Single(o => o.transform.position == pair.target2.transform.position);
         Assert.True(Host.RunUntil(() => Host.Played(llamada.GetComponent<AudioSource>()).Contains(AudioController.instance.call), 2f));
         Walk(1f, () => pair.puerta_abierta);
@@ -70,7 +73,6 @@ public class TargetsTests : GameTest
         Assert.True(Host.RunUntil(() => Open(puerta), 10f));
         Assert.Equal(new Vector3(6f, 9f), block.transform.position);
         Assert.Equal(1f, SelectorColoresBase.instance.grayscale_value);
-        Assert.NotEqual(Color.white, solido.transform.GetChild(0).GetComponent<SpriteRenderer>().color);
         Assert.Empty(Host.errors);
     }
 
@@ -108,7 +110,7 @@ public class TargetsTests : GameTest
             compuesto.abrir_estas_puertas = new[] { puerta };
         });
         Walk(1f, () => a.puerta_abierta);
-        Host.Run(3f);
+        Host.Run(8f);
         Assert.False(Open(puerta));
         Walk(1f, () => b.puerta_abierta);
         Assert.True(Host.RunUntil(() => Open(puerta), 10f));

@@ -30,6 +30,7 @@ public class ControlParticulasFinal : MonoBehaviour {
 			transform.GetChild(0).GetComponent<ParticleSystem>().Play();
 
 			Personaje.instance.ChangeColors(Color.black);
+			Personaje.instance.NoPuedeMoverse();
 		}
 	}
 

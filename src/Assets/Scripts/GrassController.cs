@@ -131,6 +131,7 @@ public class GrassController : MonoBehaviour {
 	}
 
 	void OnTriggerStay2D(Collider2D collision){
+		if(collision.tag != "Player") return;
 		float dist = Vector2.Distance (current_collider.position, transform.position);
 		float max_dist = 1f;
 
