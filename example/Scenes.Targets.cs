@@ -60,4 +60,54 @@ public static partial class Scenes
         WallpaperController wallpaper = camera.GetComponent<WallpaperController>();
         return wallpaper ? wallpaper : Add<WallpaperController>(camera);
     }
+
+    // A hidden sprite with a trigger box, as the movers' triggers are laid out.
+    static T HiddenTrigger<T>(string name, Vector3 position) where T : Component
+    {
+        SpriteRenderer sprite = Make<SpriteRenderer>(name);
+        sprite.transform.position = position;
+        BoxCollider2D box = Add<BoxCollider2D>(sprite.gameObject);
+        box.isTrigger = true;
+        box.size = new Vector2(2f, 2f);
+        return Add<T>(sprite.gameObject);
+    }
+
+    // A trigger (MoveOnApproach) sliding its block by desplazamiento while the player, in the orientation referencia, is inside it.
+    public static MoveOnApproach ApproachBlock(Vector3 trigger, Vector3 block, Vector3 desplazamiento, Personaje.tipo_movimiento referencia)
+    {
+        MoveOnApproach m = HiddenTrigger<MoveOnApproach>("MoveOnApproach", trigger);
+        m.target = Solid(block, Vector3.one, "BloqueAcercamiento").transform;
+        m.desplazamiento = desplazamiento;
+        m.referencia = referencia;
+        m.onda = Resources.Load("Prefabs/Onda", typeof(GameObject)) as GameObject;
+        return m;
+    }
+
+    // A one-shot trigger (MoveObjectOnTrigger) moving one block by +desplazamiento and the other (if any) by -desplazamiento.
+    public static MoveObjectOnTrigger OneShotBlocks(Vector3 trigger, Vector3 desplazamiento, Vector3 pos, Vector3? neg)
+    {
+        MoveObjectOnTrigger m = HiddenTrigger<MoveObjectOnTrigger>("MoveObjectOnTrigger", trigger);
+        m.desplazamiento = desplazamiento;
+        m.traslado_pos = Solid(pos, Vector3.one, "TrasladoPos").transform;
+        if (neg.HasValue) m.traslado_neg = Solid(neg.Value, Vector3.one, "TrasladoNeg").transform;
+        return m;
+    }
+
+    // The other character (MoveOtherPlayer) at the first point, with its loop sound; each path is a parent of its points.
+    public static MoveOtherPlayer OtherPlayer(bool loop, params Vector3[][] paths)
+    {
+        MoveOtherPlayer m = Make<MoveOtherPlayer>("MoveOtherPlayer");
+        m.other = Make<SpriteRenderer>("OtherPlayer").transform;
+        m.other.position = paths[0][0];
+        Add<OtherCharacterSoundController>(m.other.gameObject).move_clip = Clip("move");
+        m.point_parents = new Transform[paths.Length];
+        for (int i = 0; i < paths.Length; i++)
+        {
+            m.point_parents[i] = Make<Transform>("Camino" + i, m.transform);
+            foreach (Vector3 p in paths[i]) Make<Transform>("Punto", m.point_parents[i]).position = p;
+        }
+        m.loop = m.play_on_awake = loop;
+        m.speed = 5f;
+        return m;
+    }
 }

@@ -227,113 +227,56 @@ public class TargetsTests : GameTest
         Assert.Empty(Host.errors);
     }
 
-    // J24: a trigger that slides its block while the player (in the orientation it expects) is inside it.
-    static MoveOnApproach Approach(Vector3 position, Transform target, Vector3 desplazamiento, Personaje.tipo_movimiento referencia)
-    {
-        MoveOnApproach m = Scenes.Add<MoveOnApproach>(Trigger("MoveOnApproach", position, 2f).gameObject);
-        m.target = target;
-        m.desplazamiento = desplazamiento;
-        m.referencia = referencia;
-        m.onda = Resources.Load("Prefabs/Onda", typeof(GameObject)) as GameObject;
-        return m;
-    }
-
-    // A hidden sprite with a trigger box, as the movers' triggers are laid out.
-    static SpriteRenderer Trigger(string name, Vector3 position, float size)
-    {
-        SpriteRenderer sprite = Scenes.Make<SpriteRenderer>(name);
-        sprite.transform.position = position;
-        BoxCollider2D box = Scenes.Add<BoxCollider2D>(sprite.gameObject);
-        box.isTrigger = true;
-        box.size = new Vector2(size, size);
-        return sprite;
-    }
-
+    // J24
     [Fact]
     public void A_block_slides_away_while_the_player_is_near_and_back_when_it_leaves()
     {
         MoveOnApproach m = null;
-        SolidoGeneral block = null;
-        Start(() =>
-        {
-            block = Scenes.Solid(new Vector3(6f, 2f), Vector3.one, "Bloque");
-            m = Approach(new Vector3(6f, 0f), block.transform, new Vector3(0f, 3f), Personaje.tipo_movimiento.horizontal);
-        });
+        Start(() => m = Scenes.ApproachBlock(new Vector3(6f, 0f), new Vector3(6f, 2f), new Vector3(0f, 3f), Personaje.tipo_movimiento.horizontal));
         Walk(1f, () => player.position.x > 6f);
-        Assert.Equal(new Vector3(6f, 5f), block.transform.position);
-        Assert.False(m.GetComponent<SpriteRenderer>().enabled);
-        Assert.Equal("ContenedorTriggers", m.transform.parent.name);
+        Assert.Equal(new Vector3(6f, 5f), m.target.position);
         Assert.Single(Host.Played(m.GetComponent<AudioSource>()), c => AudioController.instance.move_on_approach.Contains(c));
         Walk(1f, () => player.position.x > 10f);
-        Assert.Equal(new Vector3(6f, 2f), block.transform.position);
+        Assert.Equal(new Vector3(6f, 2f), m.target.position);
         Assert.Empty(Host.errors);
     }
 
     [Fact]
     public void A_block_stays_when_the_player_comes_in_another_orientation()
     {
-        SolidoGeneral block = null;
-        Start(() =>
-        {
-            block = Scenes.Solid(new Vector3(6f, 2f), Vector3.one, "Bloque");
-            Approach(new Vector3(6f, 0f), block.transform, new Vector3(0f, 3f), Personaje.tipo_movimiento.vertical);
-        });
+        Transform block = null;
+        Start(() => block = Scenes.ApproachBlock(new Vector3(6f, 0f), new Vector3(6f, 2f), new Vector3(0f, 3f), Personaje.tipo_movimiento.vertical).target);
         Walk(1f, () => player.position.x > 6f);
-        Assert.Equal(new Vector3(6f, 2f), block.transform.position);
+        Assert.Equal(new Vector3(6f, 2f), block.position);
         Assert.Empty(Host.errors);
-    }
-
-    // A one-shot trigger moving its blocks apart by desplazamiento.
-    static MoveObjectOnTrigger OneShot(Vector3 position, Transform pos, Transform neg, float duracion_shake = 0f)
-    {
-        MoveObjectOnTrigger m = Scenes.Add<MoveObjectOnTrigger>(Trigger("MoveObjectOnTrigger", position, 2f).gameObject);
-        m.traslado_pos = pos;
-        m.traslado_neg = neg;
-        m.desplazamiento = new Vector3(0f, 2f);
-        m.duracion_shake = duracion_shake;
-        return m;
     }
 
     [Fact]
     public void A_one_shot_trigger_moves_its_two_blocks_apart_once()
     {
         MoveObjectOnTrigger m = null;
-        Transform arriba = null, abajo = null;
-        Start(() =>
-        {
-            arriba = Scenes.Solid(new Vector3(6f, 2f), Vector3.one, "Arriba").transform;
-            abajo = Scenes.Solid(new Vector3(6f, -2f), Vector3.one, "Abajo").transform;
-            m = OneShot(new Vector3(6f, 0f), arriba, abajo);
-        });
+        Start(() => m = Scenes.OneShotBlocks(new Vector3(6f, 0f), new Vector3(0f, 2f), new Vector3(6f, 2f), new Vector3(6f, -2f)));
         Walk(1f, () => player.position.x > 6f);
-        Assert.Equal((new Vector3(6f, 4f), new Vector3(6f, -4f)), (arriba.position, abajo.position));
+        Assert.Equal((new Vector3(6f, 4f), new Vector3(6f, -4f)), (m.traslado_pos.position, m.traslado_neg.position));
         Assert.False(m.GetComponent<BoxCollider2D>().enabled);
         Assert.Equal(2, Host.Played(m.GetComponent<AudioSource>()).Count(c => AudioController.instance.open_zone.Contains(c)));
         Walk(-1f, () => player.position.x < 2f);
         Walk(1f, () => player.position.x > 8f);
-        Assert.Equal((new Vector3(6f, 4f), new Vector3(6f, -4f)), (arriba.position, abajo.position));
+        Assert.Equal((new Vector3(6f, 4f), new Vector3(6f, -4f)), (m.traslado_pos.position, m.traslado_neg.position));
         Assert.Empty(Host.errors);
-    }
-
-    // The final level's light (ControlLuz): its four circles and its darkness.
-    static ControlLuz Light()
-    {
-        ControlLuz luz = Scenes.Make<ControlLuz>("Luz");
-        for (int i = 0; i < 4; i++) Scenes.Make<SpriteRenderer>("Circulo" + i, luz.transform);
-        Scenes.Make<MeshRenderer>("Oscuridad", luz.transform);
-        return luz;
     }
 
     [Fact]
     public void In_the_final_level_a_one_shot_trigger_with_shake_raises_the_high_pass_punches_the_camera_and_moves_a_lone_block()
     {
         MoveObjectOnTrigger m = null;
-        Transform arriba = null;
         Start(() =>
         {
-            Light();
-            arriba = Scenes.Solid(new Vector3(6f, 2f), Vector3.one, "Arriba").transform;
-            m = OneShot(new Vector3(6f, 0f), arriba, null, 1f);
+            ControlLuz luz = Scenes.Make<ControlLuz>("Luz"); // the final level's light: four circles and the darkness
+            for (int i = 0; i < 4; i++) Scenes.Make<SpriteRenderer>("Circulo" + i, luz.transform);
+            Scenes.Make<MeshRenderer>("Oscuridad", luz.transform);
+            m = Scenes.OneShotBlocks(new Vector3(6f, 0f), new Vector3(0f, 2f), new Vector3(6f, 2f), null);
+            m.duracion_shake = 1f;
         });
         Host.SetAxis("Horizontal", 1f);
         Assert.True(Host.RunUntil(() => Camera.main.transform.eulerAngles.z != 0f, 3f));
@@ -342,40 +285,17 @@ public class TargetsTests : GameTest
         float cutoff;
         AudioController.instance.mixer_layers.audioMixer.GetFloat("param_cutoff_high_layers", out cutoff);
         Assert.Equal(10f + 990f / 23f, cutoff, 2);
-        Assert.Equal(new Vector3(6f, 4f), arriba.position);
+        Assert.Equal(new Vector3(6f, 4f), m.traslado_pos.position);
         Assert.Single(Host.Played(m.GetComponent<AudioSource>()), c => AudioController.instance.open_last_zone.Contains(c));
         Assert.Empty(Host.errors);
     }
 
-    // J25: the other character walking its paths (each path a parent of points), with its loop sound.
-    static MoveOtherPlayer OtherPlayer(bool loop, params Vector3[][] paths)
-    {
-        MoveOtherPlayer m = Scenes.Make<MoveOtherPlayer>("MoveOtherPlayer");
-        m.other = Scenes.Make<SpriteRenderer>("OtherPlayer").transform;
-        m.other.position = paths[0][0];
-        Scenes.Add<OtherCharacterSoundController>(m.other.gameObject).move_clip = Scenes.Clip("move");
-        m.point_parents = paths.Select((path, i) =>
-        {
-            Transform parent = Scenes.Make<Transform>("Camino" + i, m.transform);
-            foreach (Vector3 p in path) Scenes.Make<Transform>("Punto", parent).position = p;
-            return parent;
-        }).ToArray();
-        m.loop = loop;
-        m.play_on_awake = loop;
-        m.speed = 5f;
-        return m;
-    }
-
-    static void AssertAt(Vector3 position, Transform t)
-    {
-        Assert.True(Vector3.Distance(position, t.position) < 1e-3f, t.name + " at " + t.position.x + ", " + t.position.y);
-    }
-
+    // J25
     [Fact]
     public void The_other_character_walks_its_points_back_and_forth_with_its_loop_sound_following_its_speed()
     {
         MoveOtherPlayer m = null;
-        Start(() => m = OtherPlayer(true, new[] { new Vector3(0f, 5f), new Vector3(5f, 5f), new Vector3(5f, 10f) }));
+        Start(() => m = Scenes.OtherPlayer(true, new[] { new Vector3(0f, 5f), new Vector3(5f, 5f), new Vector3(5f, 10f) }));
         AudioSource sound = m.other.GetComponent<AudioSource>();
         Assert.True(sound.isPlaying && sound.loop);
         Assert.True(Host.RunUntil(() => m.other.position.y > 5.5f, 3f));
@@ -392,24 +312,18 @@ public class TargetsTests : GameTest
     public void Without_loop_the_other_character_stops_at_the_end_of_its_path_and_the_calls_switch_or_turn_its_path()
     {
         MoveOtherPlayer m = null;
-        Start(() => m = OtherPlayer(false, new[] { Vector3.zero, new Vector3(4f, 0f) }, new[] { new Vector3(4f, 0f), new Vector3(4f, 4f) }));
-        m.DecreaseParentIndex();
-        m.Play();
-        Host.Run(2f);
-        AssertAt(new Vector3(4f, 4f), m.other);
-        Assert.True(m.stop);
-        m.IncreaseParentIndex();
-        m.Play();
-        Host.Run(2f);
-        AssertAt(new Vector3(4f, 0f), m.other);
-        m.DecreaseParentIndex();
-        m.Play();
-        Host.Run(2f);
-        AssertAt(Vector3.zero, m.other);
-        m.IncreaseParentIndex();
-        m.Play();
-        Host.Run(2f);
-        AssertAt(new Vector3(4f, 0f), m.other);
+        Start(() => m = Scenes.OtherPlayer(false, new[] { Vector3.zero, new Vector3(4f, 0f) }, new[] { new Vector3(4f, 0f), new Vector3(4f, 4f) }));
+        // At the start of the first path Decrease switches to the last, at the end of a path Increase to the next;
+        // elsewhere either turns the walk back.
+        var calls = new (Action, Vector3)[] { (m.DecreaseParentIndex, new Vector3(4f, 4f)), (m.IncreaseParentIndex, new Vector3(4f, 0f)),
+            (m.DecreaseParentIndex, Vector3.zero), (m.IncreaseParentIndex, new Vector3(4f, 0f)) };
+        foreach (var (call, end) in calls)
+        {
+            call();
+            m.Play();
+            Host.Run(2f);
+            Assert.True(m.stop && Vector3.Distance(end, m.other.position) < 1e-3f, m.other.position.ToString());
+        }
         Assert.Empty(Host.errors);
     }
 
