@@ -5,7 +5,7 @@ using UnityEngine;
 public static partial class Scenes
 {
     // The mechanics' sounds whose length sets their timings (jobs.md §2.4); AudioController loads them in its Awake.
-    public static void MechanicClips()
+    static void MechanicClips()
     {
         Host.AddResource("Audio/Mecanicas/rotador_on", Clip("rotador_on", 2f));
         Host.AddResource("Audio/Mecanicas/negativo_on", Clip("negativo_on", 2f));

@@ -16,6 +16,7 @@ public static partial class Scenes
         Host.Reset();
         if (data_path != null) Host.persistentDataPath = data_path;
         Prefabs();
+        MechanicClips();
         Host.AddScene(0, "Niveles/0 - Main", Menu);
         Host.AddScene(1, "Niveles/1 - Limbo", Limbo);
     }

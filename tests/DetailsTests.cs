@@ -7,20 +7,6 @@ using Object = UnityEngine.Object;
 // J35–J37, J39, J40: decorative details, on a level started by the game (PuertaInicial frees the player).
 public class DetailsTests : GameTest
 {
-    static void Level(Action pieces)
-    {
-        Host.AddScene(3, "Niveles/3 - Nivel", () =>
-        {
-            Scenes.Rig(Initializer.type.level);
-            Scenes.Overlay();
-            Scenes.Player(Vector3.zero);
-            Scenes.Door("PuertaInicial", Vector3.zero);
-            pieces();
-        });
-        Host.LoadScene(3);
-        Assert.True(Host.RunUntil(() => Personaje.instance.puede_moverse, 5f));
-    }
-
     static Transform player { get { return Personaje.instance.transform; } }
 
     static T At<T>(string name, Transform parent, float x, float y) where T : Component

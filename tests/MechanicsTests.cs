@@ -13,7 +13,6 @@ public class MechanicsTests : GameTest
 
     static void Start(Action pieces, int index = Level)
     {
-        Scenes.MechanicClips();
         Host.AddScene(index, index == Level ? "Niveles/3 - Nivel" : "Niveles/1 - Overworld", () =>
         {
             Scenes.Rig(index == Level ? Initializer.type.level : Initializer.type.overworld);

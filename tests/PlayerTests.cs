@@ -9,18 +9,10 @@ public class PlayerTests : GameTest
 {
     Personaje p;
 
-    // A level whose "PuertaInicial" lets the player out at (0, 0), as the game starts a level (R2); then the player is free.
     void Level(Action build)
     {
-        Host.AddScene(3, "Niveles/Prueba", () =>
-        {
-            Scenes.Rig(Initializer.type.level);
-            Scenes.Door("PuertaInicial", Vector3.zero);
-            p = Scenes.Player(Vector3.zero);
-            build();
-        });
-        Host.LoadScene(3);
-        Assert.True(Host.RunUntil(() => p.puede_moverse, 5f));
+        GameTest.Level(build);
+        p = Personaje.instance;
     }
 
     static BoxCollider2D Box(string name, Vector3 position, int layer, bool trigger = false)

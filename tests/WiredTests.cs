@@ -9,20 +9,6 @@ using Object = UnityEngine.Object;
 // overworld) started by the game itself.
 public class WiredTests : GameTest
 {
-    static void Level(Action pieces)
-    {
-        Host.AddScene(3, "Niveles/3 - Nivel", () =>
-        {
-            Scenes.Rig(Initializer.type.level);
-            Scenes.Overlay();
-            Scenes.Player(Vector3.zero);
-            Scenes.Door("PuertaInicial", Vector3.zero);
-            pieces();
-        });
-        Host.LoadScene(3);
-        Assert.True(Host.RunUntil(() => Personaje.instance.puede_moverse, 5f));
-    }
-
     static Transform player { get { return Personaje.instance.transform; } }
 
     static Vector3 V(float x, float y) { return new Vector3(x, y, 0f); }
