@@ -99,13 +99,13 @@ public static partial class Scenes
     }
 
     // A level trigger: its sprite (hidden by the script), a box the player walks into, and its script.
-    static T Trigger<T>(string name, Vector3 position) where T : Component
+    static T Trigger<T>(string name, Vector3 position, float ancho = 1f, float alto = 4f) where T : Component
     {
         SpriteRenderer sprite = Make<SpriteRenderer>(name);
         sprite.transform.position = position;
         BoxCollider2D box = Add<BoxCollider2D>(sprite.gameObject);
         box.isTrigger = true;
-        box.size = new Vector2(1f, 4f);
+        box.size = new Vector2(ancho, alto);
         return Add<T>(sprite.gameObject);
     }
 
@@ -118,17 +118,7 @@ public static partial class Scenes
         ending.onda = Resources.Load("Prefabs/Onda", typeof(GameObject)) as GameObject;
         ending.rombo = Make<Transform>("Rombo");
         ending.rombo.position = new Vector3(-71f, -60f, 0f);
-        Transform partes = Make<Transform>("Parte1", ending.rombo);
-        SpriteRenderer central = Make<SpriteRenderer>("RomboCentral", partes);
-        central.transform.localScale = Vector3.one * .5f;
-        Make<SpriteRenderer>("Brillo", central.transform);
-        for (int i = 0; i < 4; i++)
-        {
-            Transform fragmentos = Make<Transform>("Fragmentos" + i, partes);
-            fragmentos.localPosition = Quaternion.Euler(0f, 0f, 90f * i) * Vector3.right * 1.5f;
-            fragmentos.localScale = Vector3.one * .25f;
-            for (int j = 0; j < 2; j++) Add<GlitchyMovement>(Make<SpriteRenderer>("Fragmento" + j, fragmentos).gameObject);
-        }
+        RomboPartes(ending.rombo, 0f);
         ending.grupo_logo = Make<CanvasGroup>("Logo");
         ending.grupo_logo.alpha = 0f;
         Label("Titulo", ending.grupo_logo.transform, "ETHEREAL").color = Color.black;

@@ -34,18 +34,7 @@ public static partial class Scenes
         limbo.onda = Resources.Load("Prefabs/Onda", typeof(GameObject)) as GameObject;
         limbo.rombo = Make<Transform>("Rombo");
         limbo.rombo.position = new Vector3(limbo_centro, limbo_y, 0f);
-        Transform partes = Make<Transform>("Parte1", limbo.rombo);
-        SpriteRenderer central = Make<SpriteRenderer>("RomboCentral", partes);
-        central.transform.localScale = Vector3.one * .5f;
-        central.transform.localRotation = Quaternion.Euler(0f, 0f, 45f);
-        Make<SpriteRenderer>("Brillo", central.transform);
-        for (int i = 0; i < 4; i++)
-        {
-            Transform fragmentos = Make<Transform>("Fragmentos" + i, partes);
-            fragmentos.localPosition = Quaternion.Euler(0f, 0f, 90f * i) * Vector3.right * 1.5f;
-            fragmentos.localScale = Vector3.one * .25f;
-            for (int j = 0; j < 2; j++) Add<GlitchyMovement>(Make<SpriteRenderer>("Fragmento" + j, fragmentos).gameObject);
-        }
+        RomboPartes(limbo.rombo, 45f);
         limbo.reflejo_distancia = Make<Transform>("ReflejoDistancia");
         limbo.reflejo_distancia.position = new Vector3(-96f, 40f, 0f);
         for (int i = 0; i < 2; i++) Make<SpriteRenderer>("Reflejo" + i, limbo.reflejo_distancia).transform.localScale = Vector3.zero;
@@ -192,5 +181,22 @@ public static partial class Scenes
         line.point_halo = halo;
         line.gameObject.SetActive(false);
         return line;
+    }
+
+    // Parte1 of a rhombus: the central rhombus (with its glow) and the shards that glitch.
+    static void RomboPartes(Transform rombo, float giro_central)
+    {
+        Transform partes = Make<Transform>("Parte1", rombo);
+        SpriteRenderer central = Make<SpriteRenderer>("RomboCentral", partes);
+        central.transform.localScale = Vector3.one * .5f;
+        central.transform.localRotation = Quaternion.Euler(0f, 0f, giro_central);
+        Make<SpriteRenderer>("Brillo", central.transform);
+        for (int i = 0; i < 4; i++)
+        {
+            Transform fragmentos = Make<Transform>("Fragmentos" + i, partes);
+            fragmentos.localPosition = Quaternion.Euler(0f, 0f, 90f * i) * Vector3.right * 1.5f;
+            fragmentos.localScale = Vector3.one * .25f;
+            for (int j = 0; j < 2; j++) Add<GlitchyMovement>(Make<SpriteRenderer>("Fragmento" + j, fragmentos).gameObject);
+        }
     }
 }

@@ -61,21 +61,10 @@ public static partial class Scenes
         return wallpaper ? wallpaper : Add<WallpaperController>(camera);
     }
 
-    // A hidden sprite with a trigger box, as the movers' triggers are laid out.
-    static T HiddenTrigger<T>(string name, Vector3 position) where T : Component
-    {
-        SpriteRenderer sprite = Make<SpriteRenderer>(name);
-        sprite.transform.position = position;
-        BoxCollider2D box = Add<BoxCollider2D>(sprite.gameObject);
-        box.isTrigger = true;
-        box.size = new Vector2(2f, 2f);
-        return Add<T>(sprite.gameObject);
-    }
-
     // A trigger (MoveOnApproach) sliding its block by desplazamiento while the player, in the orientation referencia, is inside it.
     public static MoveOnApproach ApproachBlock(Vector3 trigger, Vector3 block, Vector3 desplazamiento, Personaje.tipo_movimiento referencia)
     {
-        MoveOnApproach m = HiddenTrigger<MoveOnApproach>("MoveOnApproach", trigger);
+        MoveOnApproach m = Trigger<MoveOnApproach>("MoveOnApproach", trigger, 2f, 2f);
         m.target = Solid(block, Vector3.one, "BloqueAcercamiento").transform;
         m.desplazamiento = desplazamiento;
         m.referencia = referencia;
@@ -86,7 +75,7 @@ public static partial class Scenes
     // A one-shot trigger (MoveObjectOnTrigger) moving one block by +desplazamiento and the other (if any) by -desplazamiento.
     public static MoveObjectOnTrigger OneShotBlocks(Vector3 trigger, Vector3 desplazamiento, Vector3 pos, Vector3? neg)
     {
-        MoveObjectOnTrigger m = HiddenTrigger<MoveObjectOnTrigger>("MoveObjectOnTrigger", trigger);
+        MoveObjectOnTrigger m = Trigger<MoveObjectOnTrigger>("MoveObjectOnTrigger", trigger, 2f, 2f);
         m.desplazamiento = desplazamiento;
         m.traslado_pos = Solid(pos, Vector3.one, "TrasladoPos").transform;
         if (neg.HasValue) m.traslado_neg = Solid(neg.Value, Vector3.one, "TrasladoNeg").transform;
