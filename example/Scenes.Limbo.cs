@@ -98,6 +98,10 @@ public static partial class Scenes
         trigger.puertas = new[] { final, mundos[3], mundos[2], mundos[1], mundos[0] };
         trigger.bloques_primera_puerta = mundos[0].GetComponent<LimboDoorZone>().objects_to_move;
         limbo.trigger_maestro = trigger.gameObject;
+
+        // The pause menu and the keyboard pause list every gameplay scene holds.
+        Pause();
+        PauseList();
     }
 
     // A limbo door: the basic door, hidden until the intro shows it (custom_initial_alpha 0).

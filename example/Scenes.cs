@@ -21,11 +21,15 @@ public static partial class Scenes
         Host.AddScene(1, "Niveles/1 - Limbo", Limbo);
     }
 
-    // A new object with a component, under a parent; the component's serialized fields get Unity's defaults.
+    // A new object with a component, under a parent at its place; the component's serialized fields get Unity's defaults.
     public static T Make<T>(string name, Transform parent = null, int layer = 0) where T : Component
     {
         var go = new GameObject(name) { layer = layer };
-        if (parent) go.transform.parent = parent;
+        if (parent)
+        {
+            go.transform.parent = parent;
+            go.transform.localPosition = Vector3.zero;
+        }
         return Add<T>(go);
     }
 
@@ -148,7 +152,7 @@ public static partial class Scenes
         return Add<FondoOpaco>(image.gameObject);
     }
 
-    // The player (jobs.md R2): tag Player, layer 10, its children by index.
+    // The player (jobs.md R2): tag Player, layer 10, its children by index; its sensor counts as the player for the triggers.
     public static Personaje Player(Vector3 position)
     {
         Personaje p = Make<Personaje>("Personaje", null, 10);
@@ -162,6 +166,7 @@ public static partial class Scenes
         Add<ParticleSystemRenderer>(particulas.gameObject).sharedMaterial = new Material();
         Make<ParticleSystem>("ParticulasAccion", p.transform);
         CircleCollider2D sensor = Make<CircleCollider2D>("Sensor", p.transform, 10);
+        sensor.tag = "Player";
         sensor.isTrigger = true;
         sensor.radius = 0f;
         return p;

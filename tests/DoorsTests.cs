@@ -205,6 +205,7 @@ public class DoorsTests : GameTest
         Assert.True(Host.RunUntil(() => ValoresGlobales.instance.triggers_estado[0] == 1, 5f));
         Assert.Equal(puerta0._puerta, key.transform.parent);
         Assert.True(Host.RunUntil(() => Free() && Open(puerta0), 5f));
+        Assert.Equal(puerta0.transform.position.x, key.transform.position.x, 1);
         AudioSource source = key.GetComponent<AudioSource>();
         int touches = Host.Played(source).Count;
         MoveTo(new Vector3(30f, 0f));

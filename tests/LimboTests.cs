@@ -38,6 +38,8 @@ public class LimboTests : GameTest
         NewGame();
         Host.Step();
         Assert.Equal(1f, Camera.main.orthographicSize);
+        Transform central = Object.FindObjectOfType<LimboController>().rombo.Find("Parte1").GetChild(0);
+        Assert.True(((Vector2)(central.position - Camera.main.transform.position)).magnitude < 1e-3f);
         Assert.True(Host.RunUntil(Free, 40f));
         Assert.Equal(Scenes.limbo_y, Personaje.instance.transform.position.y, 3);
         Assert.False(Object.FindObjectOfType<LimboController>().rombo.gameObject.activeSelf);
@@ -63,12 +65,20 @@ public class LimboTests : GameTest
         Assert.Equal(.2f, SelectorColoresBase.instance.scale_reference, 3);
         Assert.Equal(18f, Camera.main.orthographicSize, 3);
         Assert.Equal(1f, detalle.color.a);
+        Assert.Equal(Scenes.limbo_puertas_x[1], Door("Puerta1")._puerta.position.x, 3);
 
         Host.SetAxis("Horizontal", 1f);
         Assert.True(Host.RunUntil(() => puerta0.GetComponent<Tutorial>().is_showing, 5f));
         Host.SetAxis("Horizontal", 0f);
         Host.Run(1f);
         Assert.Equal(1f, GameObject.Find("Interface Tutorial").GetComponent<CanvasGroup>().alpha);
+
+        // The limbo's pause menu: white on black.
+        Host.Press("Cancel");
+        Host.Step();
+        Transform menu = InGameInterfaceController.instance.grupo_menu.transform;
+        Assert.Equal(InGameInterfaceController.interface_state.menu, InGameInterfaceController.instance.current_state);
+        Assert.Equal((new Color(0f, 0f, 0f, 0f), Color.white), (menu.Find("Back").GetComponent<UnityEngine.UI.Image>().color, menu.Find("Return/Rectangulo").GetComponent<UnityEngine.UI.Image>().color));
         Assert.Empty(Host.errors);
     }
 

@@ -16,9 +16,8 @@ public class MechanicsTests : GameTest
         Host.AddScene(index, index == Level ? "Niveles/3 - Nivel" : "Niveles/1 - Overworld", () =>
         {
             Scenes.Rig(index == Level ? Initializer.type.level : Initializer.type.overworld);
-            // The player's sensor counts as the player for the triggers, as the mechanics' guards against double enters imply.
-            Scenes.Player(Vector3.zero).transform.GetChild(3).tag = "Player";
-            Scenes.Door("PuertaInicial", Vector3.zero);
+            Scenes.Player(new Vector3(1f, 0f, 0f));
+            Scenes.Door("PuertaInicial", new Vector3(1f, 0f, 0f));
             pieces();
         });
         Host.LoadScene(index);

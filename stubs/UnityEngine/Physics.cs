@@ -225,9 +225,10 @@ namespace UnityEngine
             touching.UnionWith(now);
         }
 
+        // A collider disabled by an earlier message of this frame gets no more of them.
         static void Message((Collider2D a, Collider2D b) pair, string message)
         {
-            if (!pair.a || !pair.b) return;
+            if (!pair.a || !pair.b || !pair.a.enabled || !pair.b.enabled) return;
             Tell(pair.a, pair.b, message);
             if (pair.a && pair.b) Tell(pair.b, pair.a, message);
         }
