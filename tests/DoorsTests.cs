@@ -280,6 +280,8 @@ public class DoorsTests : GameTest
     {
         ZoneWorld();
         Returned(1, new[] { 1, 1, 0 }, new[] { 1, 1 });
+        Assert.True(Host.RunUntil(() => bloque.transform.position.y > 4f, 40f));
+        Assert.Equal((20f, 7f), (Camera.main.transform.position.x, Camera.main.transform.position.y)); // between the block and the door
         Assert.True(Host.RunUntil(Free, 40f));
         Assert.Equal(new[] { 1 }, ValoresGlobales.instance.zonas_estado);
         Assert.Equal(new Vector3(20f, 7f), bloque.transform.position);

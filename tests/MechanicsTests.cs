@@ -204,13 +204,12 @@ public class MechanicsTests : GameTest
     }
 
     [Fact]
-    public void Negative_zone_clamps_magenta_blocks_and_refuses_a_push_that_does_not_fit()
+    public void Negative_zone_clamps_magenta_blocks_open_on_one_side_and_refuses_a_push_that_does_not_fit()
     {
         MoveOnNega magenta = null;
         PuntoDeControl punto = null;
         Start(() =>
         {
-            Scenes.Solid(new Vector3(2f, 3f, 0f), Vector3.one, "Pared");
             Scenes.Solid(new Vector3(8f, 3f, 0f), Vector3.one, "Pared");
             magenta = Scenes.Magenta(new Vector3(6f, 3f, 0f), 0);
             punto = Scenes.Block<PuntoDeControl>("Punto", new Vector3(7f, -1f, 0f), new Vector3(4f, 1f, 1f));

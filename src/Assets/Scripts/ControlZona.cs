@@ -105,6 +105,9 @@ public class ControlZona : MonoBehaviour {
 		for(int i = 0;i<elementos.Length;i++){
 			calculated_middle += elementos[i].transform.position;
 		}
+		for(int i = 0;i<puertas_a_abrir_luego_de_evento.Length;i++){
+			calculated_middle += puertas_a_abrir_luego_de_evento[i].transform.position;
+		}
 		calculated_middle /= (elementos.Length + puertas_a_abrir_luego_de_evento.Length);
 		return calculated_middle;
 	}

@@ -231,8 +231,8 @@ public class MovableOutline : MonoBehaviour
                     RaycastHit2D _hit2 = Physics2D.Raycast(transform.position - transform.right * (ancho / 2 + 0.001f), -transform.right, 50, 1 << 8);
                     posiciones2[1] = _hit2 ? (Vector3)_hit2.point : transform.position - transform.right * (ancho / 2);
 
-                    float _working_bound_pos = transform.position.x + 50;
-                    float _working_bound_neg = transform.position.x - 50;
+                    float _working_bound_pos = transform.position.x - 50;
+                    float _working_bound_neg = transform.position.x + 50;
                     if (_hit)
                     {
                         BoxCollider2D _box = (BoxCollider2D)_hit.collider;
@@ -255,8 +255,8 @@ public class MovableOutline : MonoBehaviour
                     RaycastHit2D _hit2 = Physics2D.Raycast(transform.position - transform.up * (alto / 2 + 0.001f), -transform.up, 50, 1 << 8);
                     posiciones2[1] = _hit2 ? (Vector3)_hit2.point : transform.position - transform.up * (alto / 2);
 
-                    float _working_bound_pos = transform.position.y + 50;
-                    float _working_bound_neg = transform.position.y - 50;
+                    float _working_bound_pos = transform.position.y - 50;
+                    float _working_bound_neg = transform.position.y + 50;
                     if (_hit)
                     {
                         BoxCollider2D _box = (BoxCollider2D)_hit.collider;
