@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // The limbo: the intro of the first visit, the progress shown on coming back from a world, the endless corridor
@@ -78,7 +79,7 @@ public class LimboTests : GameTest
         Host.Step();
         Transform menu = InGameInterfaceController.instance.grupo_menu.transform;
         Assert.Equal(InGameInterfaceController.interface_state.menu, InGameInterfaceController.instance.current_state);
-        Assert.Equal((new Color(0f, 0f, 0f, 0f), Color.white), (menu.Find("Back").GetComponent<UnityEngine.UI.Image>().color, menu.Find("Return/Rectangulo").GetComponent<UnityEngine.UI.Image>().color));
+        Assert.Equal((new Color(0f, 0f, 0f, 0f), Color.white), (menu.Find("Back").GetComponent<Image>().color, menu.Find("Return/Rectangulo").GetComponent<Image>().color));
         Assert.Empty(Host.errors);
     }
 
