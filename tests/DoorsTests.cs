@@ -220,6 +220,19 @@ public class DoorsTests : GameTest
     }
 
     [Fact]
+    public void A_key_in_a_level_has_no_way_to_a_door_and_stays_where_it_is()
+    {
+        PuertaTrigger key = null;
+        Host.AddScene(3, "Niveles/1 - Nivel 0", () => { Level(); key = Scenes.Key(puerta_nivel, new Vector3(4f, 0f)); });
+        Host.LoadScene(3);
+        Assert.True(Host.RunUntil(Free, 5f));
+        MoveTo(new Vector3(4f, 0f));
+        Host.Run(1f);
+        Assert.Equal(new Vector3(4f, 0f), key.transform.position);
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
     public void A_key_sounds_on_touch_at_most_every_two_seconds()
     {
         PuertaTrigger key = null;

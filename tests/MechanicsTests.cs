@@ -167,15 +167,16 @@ public class MechanicsTests : GameTest
     public void Negative_zone_held_opens_drags_magenta_blocks_pushes_solids_and_restores_on_leaving()
     {
         BloqueNegativo zone = null;
-        MoveOnNega magenta = null;
+        MoveOnNega magenta = null, vertical = null;
         PuntoDeControl punto = null;
         Start(() =>
         {
             Scenes.Solid(new Vector3(2f, 3f, 0f), Vector3.one, "Pared");
             Scenes.Solid(new Vector3(10f, 3f, 0f), Vector3.one, "Pared");
             magenta = Scenes.Magenta(new Vector3(6f, 3f, 0f), 0);
+            vertical = Scenes.Magenta(new Vector3(14f, 6f, 0f), 0, MoveOnNega.MovementDirection.vertical);
             punto = Scenes.Block<PuntoDeControl>("Punto", new Vector3(7f, -1f, 0f), Vector3.one);
-            zone = Scenes.NegativeZone("Negativo_0", new Vector3(5f, 0f, 0f), new Vector3(6f, 0f, 0f), new Vector2(6f, 1f), magenta);
+            zone = Scenes.NegativeZone("Negativo_0", new Vector3(5f, 0f, 0f), new Vector3(6f, 0f, 0f), new Vector2(6f, 1f), vertical, magenta);
         }, Overworld);
         Transform forma = zone.objective_area.Find("forma");
         Assert.True(zone.showing);
@@ -192,6 +193,7 @@ public class MechanicsTests : GameTest
 
         WalkTo(7f);
         Assert.Equal(6f + player.position.x - 5f, magenta.transform.position.x, 2);
+        Assert.Equal(6f + .4f * (player.position.x - 5f), vertical.transform.position.y, 2); // across the player's line, at .4
 
         Hold("Up", .1f, 1f);
         Assert.Equal(0f, punto.transform.position.y, 2);
@@ -274,6 +276,10 @@ public class MechanicsTests : GameTest
         Assert.Equal(Interruptor.estado_interruptor.on, sw.estado_actual);
         AssertAt(10f, 4f, block.transform);
         Assert.Equal(4f, player.position.x, 2); // to 3.75, then to the player's half-unit grid
+        block.UpdateTraslation(); // moved again before the move ends: the first move ends first, so it comes back
+        block.UpdateTraslation();
+        Host.Run(.5f);
+        AssertAt(10f, 4f, block.transform);
         Assert.True(Personaje.instance.puede_moverse);
 
         Hold("Action", .02f, 1.5f);

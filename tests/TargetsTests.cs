@@ -49,7 +49,7 @@ public class TargetsTests : GameTest
         SolidoGeneral solido = null;
         Start(() =>
         {
-            pair = Scenes.NodePair("MasterTarget", new Vector3(4f, 0f), new Vector3(8f, 0f));
+            pair = Scenes.NodePair("MasterTarget", new Vector3(4f, 0f), new Vector3(8f, 0f), Scenes.Make<Transform>("Nodos"));
             block = Scenes.ZoneBlock(new Vector3(6f, 6f), new Vector3(0f, 3f));
             solido = Scenes.Solid(new Vector3(6f, -3f), Vector3.one);
             solido.color_random = true;
@@ -313,10 +313,11 @@ public class TargetsTests : GameTest
     {
         MoveOtherPlayer m = null;
         Start(() => m = Scenes.OtherPlayer(false, new[] { Vector3.zero, new Vector3(4f, 0f) }, new[] { new Vector3(4f, 0f), new Vector3(4f, 4f) }));
-        // At the start of the first path Decrease switches to the last, at the end of a path Increase to the next;
-        // elsewhere either turns the walk back.
-        var calls = new (Action, Vector3)[] { (m.DecreaseParentIndex, new Vector3(4f, 4f)), (m.IncreaseParentIndex, new Vector3(4f, 0f)),
-            (m.DecreaseParentIndex, Vector3.zero), (m.IncreaseParentIndex, new Vector3(4f, 0f)) };
+        // At the start of a path Decrease switches to the one before (the first to the last), at the end of a path Increase
+        // to the next; elsewhere either turns the walk back.
+        var calls = new (Action, Vector3)[] { (() => { m.DecreaseParentIndex(); m.DecreaseParentIndex(); }, new Vector3(4f, 0f)),
+            (m.IncreaseParentIndex, new Vector3(4f, 4f)), (m.DecreaseParentIndex, new Vector3(4f, 0f)), (m.IncreaseParentIndex, new Vector3(4f, 4f)),
+            (m.IncreaseParentIndex, new Vector3(4f, 0f)) };
         foreach (var (call, end) in calls)
         {
             call();

@@ -280,7 +280,6 @@ public class BloqueNegativo : MecanicaGeneral {
     }
     void MoveNegas()
     {
-        float auxiliar = 1;
         Vector3 direccion = actual_position - posicion_entrada;
         if(actual_position != Vector3.zero)
         {
@@ -289,6 +288,7 @@ public class BloqueNegativo : MecanicaGeneral {
                 MoveOnNega aux = move_on_negas[i];
                 Vector3 dir;
                 Vector3 direccion_I = direccion;
+                float auxiliar = 1;
                 if(aux.current_movement == MoveOnNega.MovementDirection.horizontal)
                 {
                     dir = Vector3.right;

@@ -155,7 +155,7 @@ public class PuertaTrigger : EtherealObject
 
     void Update()
     {
-        if (!usado && posiciones.Length>0)
+        if (!usado && posiciones != null && posiciones.Length>0)
         {
             //Hace efecto de estar flotando, mediante oscilaciones en determinadas direcciones
             if (!can_shake)

@@ -67,8 +67,11 @@ public class Target : MonoBehaviour
         float incremento = 0.125f, duracion = 0.25f;
         _renderer.transform.DOScale(escala_inicial + incremento, duracion).SetEase(Ease.OutCirc);
         yield return new WaitForSeconds(duracion);
-        GameObject on = Instantiate(onda, transform.position, Quaternion.identity);
-        on.GetComponent<OndaIndicador>().EjecutarUnaVez(true);
+        if (onda)
+        {
+            GameObject on = Instantiate(onda, transform.position, Quaternion.identity);
+            on.GetComponent<OndaIndicador>().EjecutarUnaVez(true);
+        }
         _renderer.transform.DOScale(escala_inicial, duracion * 2f);
     }
 

@@ -93,7 +93,7 @@ public class MoveOtherPlayer : MonoBehaviour
     }
     public void DecreaseParentIndex()
     {
-        if (current_index == 0)
+        if (current_index == current_min)
         {
             current_parent_index--;
             if (current_parent_index == -1)

@@ -50,6 +50,7 @@ public class MoveWithTrigger : MonoBehaviour
         Vector3 trasl = traslation;
         bool pos = positive;
 
+        _solido.transform.DOKill(true);
         if (pos)
         {
             next_objective_position = _solido.transform.position + trasl;

@@ -83,7 +83,7 @@ public class MasterTarget : EtherealObject {
                     target2.Desactivar(true);
                     puerta_abierta = true;
                     _source.PlayOneShot(AudioController.instance.EjecutarSonidoNodo(2));
-                    if (transform.parent) {
+                    if (transform.parent && transform.parent.GetComponent<MasterTargetCompuesto>()) {
                         if (transform.parent.GetComponent<MasterTargetCompuesto>().Ready()) {
                             MasterTargetCompuesto padre = transform.parent.GetComponent<MasterTargetCompuesto>();
                             move_objects = padre.move_objects;

@@ -18,9 +18,9 @@ public class EtherealObject : MonoBehaviour
     {
         if (with_offset)
         {
-            return posicion_inicial;
+            return posicion_inicial + Controlador.instance.global_offset;
         }
-        return posicion_inicial + Controlador.instance.global_offset; 
+        return posicion_inicial; 
     }
 
     public virtual void ReestablecerPosicion()

@@ -168,6 +168,7 @@ public class MovableOutline : MonoBehaviour
 
     void UpdateLineOnRotation(int tipo)
     {
+        StopCoroutine("ChangeLineCoroutine");
         StartCoroutine("ChangeLineCoroutine", tipo);
     }
 
@@ -226,10 +227,10 @@ public class MovableOutline : MonoBehaviour
                 if(move_on_nega.current_movement == MoveOnNega.MovementDirection.horizontal)
                 {
                     RaycastHit2D _hit = Physics2D.Raycast(transform.position + transform.right * (ancho / 2 + 0.001f), transform.right, 50, 1 << 8);
-                    posiciones2[0] = _hit ? (Vector3)_hit.point : transform.position + transform.right * (ancho / 2);
+                    posiciones2[0] = _hit ? (Vector3)_hit.point : (Vector3)(Vector2)(transform.position + transform.right * (ancho / 2));
 
                     RaycastHit2D _hit2 = Physics2D.Raycast(transform.position - transform.right * (ancho / 2 + 0.001f), -transform.right, 50, 1 << 8);
-                    posiciones2[1] = _hit2 ? (Vector3)_hit2.point : transform.position - transform.right * (ancho / 2);
+                    posiciones2[1] = _hit2 ? (Vector3)_hit2.point : (Vector3)(Vector2)(transform.position - transform.right * (ancho / 2));
 
                     float _working_bound_pos = transform.position.x - 50;
                     float _working_bound_neg = transform.position.x + 50;
@@ -250,10 +251,10 @@ public class MovableOutline : MonoBehaviour
                 else
                 {
                     RaycastHit2D _hit = Physics2D.Raycast(transform.position + transform.up * (alto / 2 + 0.001f), transform.up, 50, 1 << 8);
-                    posiciones2[0] = _hit ? (Vector3)_hit.point : transform.position + transform.up * (alto / 2);
+                    posiciones2[0] = _hit ? (Vector3)_hit.point : (Vector3)(Vector2)(transform.position + transform.up * (alto / 2));
 
                     RaycastHit2D _hit2 = Physics2D.Raycast(transform.position - transform.up * (alto / 2 + 0.001f), -transform.up, 50, 1 << 8);
-                    posiciones2[1] = _hit2 ? (Vector3)_hit2.point : transform.position - transform.up * (alto / 2);
+                    posiciones2[1] = _hit2 ? (Vector3)_hit2.point : (Vector3)(Vector2)(transform.position - transform.up * (alto / 2));
 
                     float _working_bound_pos = transform.position.y - 50;
                     float _working_bound_neg = transform.position.y + 50;
