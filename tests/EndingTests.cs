@@ -131,6 +131,14 @@ public class EndingTests : GameTest
         float y = p.transform.position.y;
         Host.Run(5f);
         Assert.True(p.transform.position.y > y + 30f);
+        // Stopped on hitting something, the player backs off half a unit from it; a jump down then goes down.
+        y = p.transform.position.y + 2f;
+        p.StopMovimientoFinal(new Vector3(-60f, y));
+        Host.Run(2f);
+        Assert.Equal(y - .5f, p.transform.position.y, 3);
+        p.StartMovimientoFinal(0);
+        Host.Run(2f);
+        Assert.True(p.transform.position.y < y - 1f);
 
         CanvasGroup creditos = Find("Interface Creditos").GetComponent<CanvasGroup>();
         Assert.True(Host.RunUntil(() => creditos.alpha == 1f, 50f));

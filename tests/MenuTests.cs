@@ -99,7 +99,7 @@ public class MenuTests : GameTest
         options = Object.FindObjectOfType<OptionsMenu>();
         float volume;
         AudioController.instance.master_mixer.audioMixer.GetFloat("param_volume", out volume);
-        Assert.Equal(20f * Mathf.Log(.5f), volume, 4);
+        Assert.Equal(20f * Mathf.Log10(.5f), volume, 4);
         Assert.Equal((.5f, "Volume | 50%"), (options.volumeSlider.value, options.volume_text.text));
         Assert.Equal((1, "Quality | Fast"), (QualitySettings.GetQualityLevel(), options.quality_text.text));
         Assert.False(Camera.main.GetComponent<TiltShift>().enabled || options.tiltToggle.isOn);

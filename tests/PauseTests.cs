@@ -191,7 +191,7 @@ public class PauseTests : GameTest
         options.volumeSlider.value = .5f;
         options.SetVolume(.5f);
         options.SetTiltShift(false);
-        Assert.Equal(20f * Mathf.Log(.5f), Volume(), 4);
+        Assert.Equal(20f * Mathf.Log10(.5f), Volume(), 4);
 
         Press("Cancel");
         Assert.Equal(InGameInterfaceController.interface_state.none, ui.current_state);

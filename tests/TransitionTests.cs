@@ -51,7 +51,7 @@ public class TransitionTests : GameTest
     }
 
     [Fact]
-    public void Values_below_001_are_clamped_and_ChangeAlpha_to_the_current_alpha_does_nothing()
+    public void Values_below_001_are_clamped_and_ChangeAlpha_to_the_current_alpha_only_calls_back()
     {
         transition.ChangeValueDiscrete(0f);
         Assert.Equal(.01f, Threshold);
@@ -60,7 +60,9 @@ public class TransitionTests : GameTest
         Host.Run(1.12f);
         Assert.Equal(.01f, transition.dissolve_value);
 
-        fondo.ChangeAlpha(0f, 1f);
+        bool llamado = false;
+        fondo.ChangeAlpha(0f, 1f, () => llamado = true);
+        Assert.True(llamado);
         Host.Run(1f);
         Assert.Equal(.75f, bloom.intensity);
     }
@@ -74,6 +76,12 @@ public class TransitionTests : GameTest
         Host.Run(.92f);
         Assert.Equal(0f, fondo.alpha);
         Assert.Equal(0f, bloom.intensity);
+
+        fondo.OpaqueToOne(3f); // a shine stops a fade still running
+        Host.Run(.2f);
+        fondo.ShineEffect(.5f);
+        Host.Run(1f);
+        Assert.Equal((0f, 0f), (fondo.alpha, bloom.intensity));
 
         fondo.OnlyBloomEffect();
         Host.Run(.6f);

@@ -65,7 +65,7 @@ namespace DG.Tweening
                 (a, b, f) => new Color(a.r + (b.r - a.r) * f, a.g + (b.g - a.g) * f, a.b + (b.b - a.b) * f, a.a + (b.a - a.a) * f));
         }
 
-        // Kills (or completes) the live tweens whose target equals targetOrId; To tweens have no target.
+        // Kills (or completes) the live tweens whose target equals targetOrId; a To tween has one only from SetTarget.
         public static int Kill(object targetOrId, bool complete = false)
         {
             if (targetOrId == null) return 0;

@@ -27,6 +27,12 @@ namespace DG.Tweening
             t.onComplete = action;
             return t;
         }
+
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
     }
 
     public static class TweenExtensions

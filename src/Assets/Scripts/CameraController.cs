@@ -13,6 +13,7 @@ public class CameraController : MonoBehaviour {
     private Vector3 posicion;
     private float maxima_velocidad = 30;
     private Tween shake_tween;
+    private Tween ortho_tween;
     public bool fast_follow;
     bool follow_point_sequence;
     Transform point_sequence_parent;
@@ -88,8 +89,8 @@ public class CameraController : MonoBehaviour {
     public void ChangeOrthoSizeEase(float modificacion, float time, float posicion_inicial = 0)
     {
         Controlador.instance.main_camera.orthographicSize = posicion_inicial == 0 ? Controlador.instance.main_camera.orthographicSize : posicion_inicial;
-        DOTween.Kill(Controlador.instance.main_camera.orthographicSize);
-        DOTween.To(
+        ortho_tween.Kill();
+        ortho_tween = DOTween.To(
             () => { return Controlador.instance.main_camera.orthographicSize; }
                 , x => Controlador.instance.main_camera.orthographicSize = x, Controlador.instance.ortho_size_global + modificacion, time);
     }
@@ -122,7 +123,7 @@ public class CameraController : MonoBehaviour {
         {
             if (Personaje.instance.puede_moverse)
             {
-                transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(0, 0, ValorRotacion()), Time.fixedDeltaTime);
+                transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(0, 0, ValorRotacion()), Time.deltaTime);
             }
             Vector3 desiredPosition = target.position;
             desiredPosition.z = posicion_z;

@@ -37,6 +37,9 @@ public class FondoOpaco : MonoBehaviour {
 						alpha = 1f;
 						color = new Color (fondo_opaco.color.r, fondo_opaco.color.g, fondo_opaco.color.b, alpha);
 					}
+					else{
+						color = new Color (fondo_opaco.color.r, fondo_opaco.color.g, fondo_opaco.color.b, alpha);
+					}
 				}
 				else{
 					alpha = 1f;
@@ -70,16 +73,19 @@ public class FondoOpaco : MonoBehaviour {
 		if(alpha != final_value){
 			_bloom = FindObjectOfType<BloomOptimized> ();
 			float final_bloom_value2 = Mathf.Lerp (0f, final_bloom_value, final_value);
-			DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, final_bloom_value2, duration * 0.75f);
+			DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, final_bloom_value2, duration * 0.75f).SetTarget(_bloom);
 
-			DOTween.To (() => alpha, x => alpha = x, final_value, duration).OnComplete(callback);
+			DOTween.To (() => alpha, x => alpha = x, final_value, duration).SetTarget(this).OnComplete(callback);
+		}
+		else if(callback != null){
+			callback ();
 		}
 	}
 
 	public void ChangeBloomValue(float new_value, float duration = 0f){
 		_bloom = FindObjectOfType<BloomOptimized> ();
 		if (duration != 0f){
-			DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, new_value, duration);
+			DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, new_value, duration).SetTarget(_bloom);
 		} else {	
 			_bloom.intensity = new_value;
 		}
@@ -92,10 +98,10 @@ public class FondoOpaco : MonoBehaviour {
 	IEnumerator OnlyBloomCoroutine(){
 		_bloom = FindObjectOfType<BloomOptimized> ();
 
-		DOTween.Kill (_bloom.intensity);
-		DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, final_bloom_value, 0.5f);
+		DOTween.Kill (_bloom);
+		DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, final_bloom_value, 0.5f).SetTarget(_bloom);
 		yield return new WaitForSeconds (0.5f);
-		DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, 0f, 2.5f);
+		DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, 0f, 2.5f).SetTarget(_bloom);
 	}
 
 	public void ShineEffect(float duracion = 0.50f){
@@ -108,16 +114,16 @@ public class FondoOpaco : MonoBehaviour {
 
 		_bloom = FindObjectOfType<BloomOptimized> ();
 
-		DOTween.Kill (_bloom.intensity);
-		DOTween.Kill (alpha);
+		DOTween.Kill (_bloom);
+		DOTween.Kill (this);
 
-		DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, final_bloom_value, incremento).SetEase(Ease.InExpo);
-		DOTween.To (() => alpha, x => alpha = x, 1f, incremento).SetEase(Ease.InExpo);
+		DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, final_bloom_value, incremento).SetTarget(_bloom).SetEase(Ease.InExpo);
+		DOTween.To (() => alpha, x => alpha = x, 1f, incremento).SetTarget(this).SetEase(Ease.InExpo);
 
 		yield return new WaitForSeconds (incremento);
 
-		DOTween.To (() => alpha, x => alpha = x, 0f, decremento);
-		DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, 0f, decremento * 1.25f);
+		DOTween.To (() => alpha, x => alpha = x, 0f, decremento).SetTarget(this);
+		DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, 0f, decremento * 1.25f).SetTarget(_bloom);
 	}
 
 	public void TransicionBasica(Vector2 parametros){
@@ -127,21 +133,21 @@ public class FondoOpaco : MonoBehaviour {
 	public void OpaqueToOne(float duracion){
 		_bloom = FindObjectOfType<BloomOptimized> ();
 
-		DOTween.Kill (_bloom.intensity);
-		DOTween.Kill (alpha);
+		DOTween.Kill (_bloom);
+		DOTween.Kill (this);
 
-		DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, final_bloom_value, duracion * 0.75f);
-		DOTween.To (() => alpha, x => alpha = x, 1f, duracion);
+		DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, final_bloom_value, duracion * 0.75f).SetTarget(_bloom);
+		DOTween.To (() => alpha, x => alpha = x, 1f, duracion).SetTarget(this);
 	}
 
 	public void OpaqueToZero(float duracion){
 		_bloom = FindObjectOfType<BloomOptimized> ();
 
-		DOTween.Kill (_bloom.intensity);
-		DOTween.Kill (alpha);
+		DOTween.Kill (_bloom);
+		DOTween.Kill (this);
 
-		DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, 0f, duracion * 1.25f);	
-		DOTween.To (() => alpha, x => alpha = x, 0f, duracion);
+		DOTween.To (() => _bloom.intensity, x => _bloom.intensity = x, 0f, duracion * 1.25f).SetTarget(_bloom);	
+		DOTween.To (() => alpha, x => alpha = x, 0f, duracion).SetTarget(this);
 	}
 
 	IEnumerator TransicionBasicaCoroutine(Vector2 parametros){

@@ -231,7 +231,7 @@ public class Personaje : MonoBehaviour {
         if(puede_moverse) {
             Vector3 movimiento_vertical = Vector3.zero;
             float magnitud = 2.5f;
-            if(!inside_trigger && !Controlador.instance.on_pause && Input.GetButtonDown("Action") && !already_doing_failed_action) {
+            if(!inside_trigger && !Controlador.instance.on_pause && Input.GetButtonDown("Action") && !already_doing_failed_action && !on_super_jump) {
                 already_doing_failed_action = true;
                 PersonajeError();
             }
@@ -608,14 +608,15 @@ public class Personaje : MonoBehaviour {
     public bool on_super_jump = false;
 
     public void StartMovimientoFinal(int sentido) {
-        DOTween.Kill(velocidad_actual_vertical);
+        tween.Kill();
         velocidad_actual_vertical = 0;
-        DOTween.To(() => { return velocidad_actual_vertical; }, (float x) => { velocidad_actual_vertical = x; }, velocidad_target_vertical, 2f).SetEase(Ease.InQuad);
+        tween = DOTween.To(() => { return velocidad_actual_vertical; }, (float x) => { velocidad_actual_vertical = x; }, velocidad_target_vertical, 2f).SetEase(Ease.InQuad);
         CameraController.instance.fast_follow = true;
         dont_show_line = true;
         _line.material.DOKill();
         _line.material.DOFade(0, .15f);
         on_super_jump = true;
+        world_sentido = sentido == 1 ? transform.up : -transform.up;
     }
 
     private void ChangeVerticalDir() {
@@ -661,7 +662,7 @@ public class Personaje : MonoBehaviour {
 
     private void ControlMovimientoFinal() {
         if(on_super_jump) {
-            transform.position += Vector3.up * velocidad_actual_vertical * Time.deltaTime;
+            transform.position += world_sentido * velocidad_actual_vertical * Time.deltaTime;
         }
         else {
             factor_magnitud_velocidad_densidad = 1;

@@ -86,8 +86,8 @@ public class TransitionController : MonoBehaviour
         transition_plane.material.SetFloat("_Threshold", dissolve_value);
         
         changing = true;
-        DOTween.Kill(dissolve_value, true);
-        DOTween.To(() => dissolve_value, x => dissolve_value = x, new_value, duracion).SetEase(easing);
+        tween_a.Kill(true);
+        tween_a = DOTween.To(() => dissolve_value, x => dissolve_value = x, new_value, duracion).SetEase(easing);
         CancelInvoke("ToggleChanging");
         
         Invoke("ToggleChanging", duracion + 0.1f);

@@ -294,7 +294,7 @@ public class ValoresGlobales : MonoBehaviour {
     void AplicarConfiguracionGuardada()
     {
 		QualitySettings.SetQualityLevel(configuracion_actual.nueva_calidad);
-		AudioController.instance.master_mixer.audioMixer.SetFloat("param_volume", Mathf.Log(configuracion_actual.nuevo_volumen) * 20);
+		AudioController.instance.master_mixer.audioMixer.SetFloat("param_volume", Mathf.Log10(configuracion_actual.nuevo_volumen) * 20);
 		GameObject.FindObjectOfType<TiltShift>().enabled = configuracion_actual.nuevo_tilt;
 		GameObject.FindObjectOfType<Antialiasing>().enabled = configuracion_actual.nuevo_antialiasing;
 

@@ -235,12 +235,12 @@ public class AudioController : MonoBehaviour
         else
         {
             int indice_nodo2 = UnityEngine.Random.Range(0, take_second.Length);
-            while (indice_nodo2 == indice_nodo_usado)
+            while (indice_nodo2 == indice_nodo2_usado)
             {
                 indice_nodo2 = UnityEngine.Random.Range(0, take_second.Length);
             }
-            indice_nodo_usado = indice_nodo2;
-            return take_second[indice_nodo_usado];
+            indice_nodo2_usado = indice_nodo2;
+            return take_second[indice_nodo2_usado];
         }
     }
 
@@ -326,6 +326,7 @@ public class AudioController : MonoBehaviour
 
         linea_source.clip = linea_clips[last_linea_clip];
         linea_source.Play();
+        linea_source.DOKill();
         linea_source.DOFade(1f, 5f);
 
 
@@ -483,7 +484,7 @@ public class AudioController : MonoBehaviour
 
     IEnumerator StopOtherLoopsCoroutine()
     {
-        AudioSource[] sources_a_parar = new AudioSource[2];
+        AudioSource[] sources_a_parar = new AudioSource[3];
         if (main_source && main_source.isPlaying)
         {
             sources_a_parar[0] = main_source;
@@ -496,7 +497,7 @@ public class AudioController : MonoBehaviour
 
         if (ambient2_source && ambient2_source.isPlaying)
         {
-            sources_a_parar[1] = ambient2_source;
+            sources_a_parar[2] = ambient2_source;
         }
 
         for (int i = 0; i < sources_a_parar.Length; i++)
@@ -679,6 +680,7 @@ public class AudioController : MonoBehaviour
             main_source.loop = false;
         }
         yield return new WaitForSeconds(1.5f);
+        main_source.DOKill();
         main_source.Stop();
         main_source.volume = 0f;
         main_source.clip = back;

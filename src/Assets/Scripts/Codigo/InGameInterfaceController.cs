@@ -96,7 +96,7 @@ public class InGameInterfaceController : MonoBehaviour {
 	{
 		GameSavedData.configuracion conf = ValoresGlobales.instance.configuracion_actual;
 		QualitySettings.SetQualityLevel (conf.nueva_calidad);
-		AudioController.instance.master_mixer.audioMixer.SetFloat("param_volume", Mathf.Log(conf.nuevo_volumen) * 20);
+		AudioController.instance.master_mixer.audioMixer.SetFloat("param_volume", Mathf.Log10(conf.nuevo_volumen) * 20);
 		FindObjectOfType<TiltShift> ().enabled = conf.nuevo_tilt;
 		FindObjectOfType<Antialiasing> ().enabled = conf.nuevo_antialiasing;
 		FindObjectOfType<OptionsMenu> ().InicializarOpciones ();

@@ -39,7 +39,7 @@ public class OptionsMenu : MonoBehaviour
 
     public void SetVolume(float volume)
     {
-        AudioController.instance.master_mixer.audioMixer.SetFloat("param_volume", Mathf.Log(volume) * 20);
+        AudioController.instance.master_mixer.audioMixer.SetFloat("param_volume", Mathf.Log10(volume) * 20);
         volume_text.text = "Volume | " + Mathf.RoundToInt(Mathf.Lerp(0.0f, 100.0f, volumeSlider.value / 1.0f)) + "%";
     }
 
