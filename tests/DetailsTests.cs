@@ -100,6 +100,19 @@ public class DetailsTests : GameTest
         glitch.TerminarEfecto();
         Host.Step();
         Assert.Equal(Vector3.zero, glitch.transform.localPosition);
+        glitch.ActivarEfecto(); // a later change of distance or frequency replaces one still running
+        glitch.ModificarDistancia(2f, 4f);
+        glitch.ModificarFrecuencia(20f, 4f);
+        Host.Run(.5f);
+        glitch.ModificarDistancia(0f, .5f);
+        Host.Run(1f);
+        Assert.Equal(Vector3.zero, glitch.transform.localPosition);
+        glitch.ModificarDistancia(1f, .1f);
+        glitch.ModificarFrecuencia(0f, .5f);
+        Host.Run(1f);
+        quieto = glitch.transform.localPosition;
+        Host.Run(1f);
+        Assert.Equal(quieto, glitch.transform.localPosition);
 
         // The crack opens by itself within 10 s.
         Assert.True(Host.RunUntil(() => grieta._particulas.isPlaying, 10f));

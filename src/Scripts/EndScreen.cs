@@ -29,7 +29,7 @@ public class EndScreen : MonoBehaviour {
 
         if (ocultar) {
             if (GameObject.Find("TheEnd").GetComponent<UnityEngine.UI.Text>().color.a > 0f) {
-                GameObject.Find("TheEnd").GetComponent<UnityEngine.UI.Text>().color -= new Color(0f, 0f, 0f, 1f) * Time.fixedDeltaTime;
+                GameObject.Find("TheEnd").GetComponent<UnityEngine.UI.Text>().color -= new Color(0f, 0f, 0f, 1f) * Time.deltaTime;
 
             }
             else {

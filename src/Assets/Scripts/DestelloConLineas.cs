@@ -24,7 +24,7 @@ public class DestelloConLineas : MonoBehaviour {
 		transform.DORotate(new Vector3(0, 0, (Random.Range(0, 2) == 0) ? 1f : -1f) * 45f, 5f);
 		foreach(LineRenderer linea in lineas){
 			DOTween.Kill(linea);
-			DOTween.To(() => linea.widthMultiplier, x => linea.widthMultiplier = x, 1f, 1f);
+			DOTween.To(() => linea.widthMultiplier, x => linea.widthMultiplier = x, 1f, 1f).SetTarget(linea);
             float duracion_local = Random.Range(0.125f, 0.25f);
             yield return new WaitForSeconds(duracion_local);
 		}
@@ -33,7 +33,7 @@ public class DestelloConLineas : MonoBehaviour {
 	public void OcultarEfecto(){
 		foreach(LineRenderer linea in lineas){
 			DOTween.Kill(linea);
-			DOTween.To(() => linea.widthMultiplier, x => linea.widthMultiplier = x, 0f, 1f);
+			DOTween.To(() => linea.widthMultiplier, x => linea.widthMultiplier = x, 0f, 1f).SetTarget(linea);
 		}
 	}
 }

@@ -9,6 +9,7 @@ public class GlitchyMovement : MonoBehaviour {
 	private bool pause;
 	private float current_time;
 	private float current_distancia;
+	private Tween tween_frecuencia, tween_distancia;
 
 	public bool play_on_awake;
 
@@ -21,13 +22,13 @@ public class GlitchyMovement : MonoBehaviour {
 	}
 
 	public void ModificarFrecuencia(float valor_final, float tiempo){
-		DOTween.Kill (frecuencia);
-		DOTween.To (() => frecuencia, x => frecuencia = x, valor_final, tiempo);
+		tween_frecuencia.Kill ();
+		tween_frecuencia = DOTween.To (() => frecuencia, x => frecuencia = x, valor_final, tiempo);
 	}
 
 	public void ModificarDistancia(float valor_final, float tiempo){
-		DOTween.Kill (current_distancia);
-		DOTween.To (() => current_distancia, x => current_distancia = x, valor_final, tiempo);
+		tween_distancia.Kill ();
+		tween_distancia = DOTween.To (() => current_distancia, x => current_distancia = x, valor_final, tiempo);
 	}
 
 	public void ActivarEfecto(bool with_ease = false){

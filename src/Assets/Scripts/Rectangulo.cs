@@ -53,8 +53,8 @@ public class Rectangulo : MonoBehaviour
 
     public void ChangeColor(Color new_color,float duracion=1f)
     {
-        DOTween.Kill(_color);
-        DOTween.To(()=>_color,x=>_color = x, new_color, duracion);
+        DOTween.Kill(this);
+        DOTween.To(()=>_color,x=>_color = x, new_color, duracion).SetTarget(this);
     }
 
     void Update()

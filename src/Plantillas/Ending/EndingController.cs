@@ -77,7 +77,7 @@ public class EndingController : MonoBehaviour
         }
         yield return new WaitForSeconds(1f);
         camera.transform.DOMove(new Vector3(-71f, -60f, -15f), 3f).SetEase(Ease.InOutQuart);
-        DOTween.To(() => { return bloom.intensity; }, x => { bloom.intensity = x; }, 2f, 2f);
+        DOTween.To(() => { return bloom.intensity; }, x => { bloom.intensity = x; }, 2f, 2f).SetTarget(bloom);
         rombo_central.DOScale(0.75f, 2f);
         yield return new WaitForSeconds(2f);
         rombo_central.GetChild(0).DOScale(0f, 8f).SetEase(Ease.InQuart);        
@@ -99,7 +99,7 @@ public class EndingController : MonoBehaviour
         yield return new WaitForSeconds(duracion_escala_rombo_central);
         rombo_central.parent = rombo;
         partes.gameObject.SetActive(false);
-        for (int i = 1; i < partes.childCount; i++)
+        for (int i = 0; i < partes.childCount; i++)
         {
             for (int j = 0; j < partes.GetChild(i).childCount; j++)
             {
@@ -111,8 +111,8 @@ public class EndingController : MonoBehaviour
             GameObject onda_copy = Instantiate(onda, rombo_central.position, rombo_central.rotation);
             onda_copy.GetComponent<OndaController>().EjecutarOnda(rombo_central.position, rombo_central.localScale, rombo_central.localScale * (2f + 0.5f * i), 1f + 0.5f * i, Color.white);
         }
-        DOTween.Kill(bloom.intensity);
-        DOTween.To(() => { return bloom.intensity; }, x => { bloom.intensity = x; }, 0f, 2f);
+        DOTween.Kill(bloom);
+        DOTween.To(() => { return bloom.intensity; }, x => { bloom.intensity = x; }, 0f, 2f).SetTarget(bloom);
         yield return new WaitForSeconds(2f);
         camera.DOOrthoSize(1f, 7f).SetEase(Ease.InExpo);
         float duracion = 4f;

@@ -73,6 +73,7 @@ public class IndicadorNivel : MonoBehaviour {
 	void StopShowComplete()
 	{
 		is_showing = false;
+		StopCoroutine ("ToComplete");
 		StopCoroutine ("ShowComplete");
 	}
 

@@ -158,8 +158,8 @@ public class TriggerShowPuertaLimbo : MonoBehaviour {
     IEnumerator ShowPuertaFinal(PuertaGlobal puerta) { //Para mostrar el cuarto global
         showing_puerta = true;
         CameraController.instance.Shake(1.5f);
-        DOTween.Kill(bloom.intensity);
-        DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 2f, 3f);
+        DOTween.Kill(bloom);
+        DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 2f, 3f).SetTarget(bloom);
         for (int i = 0; i < puerta.detalles.Length; i++) {
             puerta.detalles[i].GetComponent<SpriteRenderer>().DOColor(Color.white, 0.5f);
             yield return new WaitForSeconds(0.05f);
@@ -172,7 +172,7 @@ public class TriggerShowPuertaLimbo : MonoBehaviour {
 
         yield return new WaitForSeconds(1.5f);
 
-        DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 0f, 3f);
+        DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 0f, 3f).SetTarget(bloom);
         yield return new WaitForSeconds(0.5f);
 
         for (int i = 0; i < puerta.detalles_puerta_final.transform.childCount; i++) {
@@ -190,8 +190,8 @@ public class TriggerShowPuertaLimbo : MonoBehaviour {
             onda2.GetComponent<OndaController>().EjecutarOnda(puerta.transform.position, new Vector3(3, 3, 3), new Vector3(3, 3, 3) * (2f + (0.5f * i)), 1f + (0.5f * i), Color.white);
         }
         showing_puerta = true;
-        DOTween.Kill(bloom.intensity);
-        DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 2f, 3f);
+        DOTween.Kill(bloom);
+        DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 2f, 3f).SetTarget(bloom);
         CameraController.instance.Shake(1f);
         for (int i = 0; i < puerta.detalles.Length; i++) {
             puerta.detalles[i].GetComponent<SpriteRenderer>().DOColor(Color.white, 0.5f);
@@ -206,7 +206,7 @@ public class TriggerShowPuertaLimbo : MonoBehaviour {
         //Ahora sí paro el efecto del Bloom
 
         yield return new WaitForSeconds(0.5f);
-        DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 0f, 3f);
+        DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 0f, 3f).SetTarget(bloom);
         yield return new WaitForSeconds(0.5f);
         puerta.activa = true;
         puerta.ToggleEstadoSprites();

@@ -29,13 +29,13 @@ public class TriggerTexto : MonoBehaviour {
     void Update() {
         if (mostrar) {
             if (texto.color.a < 1) {
-                texto.color = texto.color + new Color(0, 0, 0, 1) * Time.fixedDeltaTime;
+                texto.color = texto.color + new Color(0, 0, 0, 1) * Time.deltaTime;
             } else {
                 puede_destruir = true;
             }
         } else {
             if (texto.color.a > 0) {
-                texto.color = texto.color - new Color(0, 0, 0, 1) * Time.fixedDeltaTime;
+                texto.color = texto.color - new Color(0, 0, 0, 1) * Time.deltaTime;
             }
         }
     }

@@ -86,8 +86,8 @@ public class Menu : MonoBehaviour
 
         yield return new WaitForSeconds(1);
 
-        DOTween.Kill(alpha);
-        DOTween.To(() => alpha, x => alpha = x, 0, 2.5f);
+        DOTween.Kill(this);
+        DOTween.To(() => alpha, x => alpha = x, 0, 2.5f).SetTarget(this);
 
         yield return new WaitForSeconds(5);
 
@@ -313,22 +313,22 @@ public class Menu : MonoBehaviour
                 if (ValoresGlobales.instance.global_estado.Length > 0 && ValoresGlobales.instance.global_estado[0] == 1)
                 {
                     fondo_opaco.color = new Color(1, 1, 1, 0);
-                    DOTween.Kill(alpha);
-                    DOTween.To(() => alpha, x => alpha = x, 1, duracion_camara_move);
+                    DOTween.Kill(this);
+                    DOTween.To(() => alpha, x => alpha = x, 1, duracion_camara_move).SetTarget(this);
                 }
                 else
                 {
                     fondo_opaco.color = new Color(0, 0, 0, 0);
-                    DOTween.Kill(alpha);
-                    DOTween.To(() => alpha, x => alpha = x, 1, duracion_camara_move);
+                    DOTween.Kill(this);
+                    DOTween.To(() => alpha, x => alpha = x, 1, duracion_camara_move).SetTarget(this);
                 }
             }
             else
             {
                 ValoresGlobales.instance.current_scene_type = Initializer.type.overworld;
                 fondo_opaco.color = new Color(1, 1, 1, 0);
-                DOTween.Kill(alpha);
-                DOTween.To(() => alpha, x => alpha = x, 1, duracion_camara_move);
+                DOTween.Kill(this);
+                DOTween.To(() => alpha, x => alpha = x, 1, duracion_camara_move).SetTarget(this);
             }
         }
 
@@ -336,8 +336,8 @@ public class Menu : MonoBehaviour
         {
             ValoresGlobales.instance.current_scene_type = Initializer.type.limbo;
             fondo_opaco.color = new Color(0, 0, 0, 0);
-            DOTween.Kill(alpha);
-            DOTween.To(() => alpha, x => alpha = x, 1, duracion_camara_move);
+            DOTween.Kill(this);
+            DOTween.To(() => alpha, x => alpha = x, 1, duracion_camara_move).SetTarget(this);
         }
         
         AudioController.instance.FadeOutMain(duracion_camara_move);

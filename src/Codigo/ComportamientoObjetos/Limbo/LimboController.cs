@@ -98,7 +98,7 @@ public class LimboController : MonoBehaviour {
 		}
 
 		yield return new WaitForSeconds(1f);
-		DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 2, 2);
+		DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 2, 2).SetTarget(bloom);
 		rombo_central.DOScale(0.75f, 2f);
 
 		yield return new WaitForSeconds(2f);
@@ -130,7 +130,7 @@ public class LimboController : MonoBehaviour {
 		rombo_central.parent = rombo;
 		partes.gameObject.SetActive(false);
 
-		for (int l = 1; l < partes.childCount; l++) {
+		for (int l = 0; l < partes.childCount; l++) {
 			for (int m = 0; m < partes.GetChild(l).childCount; m++) {
 				partes.GetChild(l).GetChild(m).GetComponent<GlitchyMovement>().TerminarEfecto();
 			}
@@ -141,8 +141,8 @@ public class LimboController : MonoBehaviour {
 			_onda.GetComponent<OndaController>().EjecutarOnda(rombo_central.position, rombo_central.localScale, rombo_central.localScale * (2f + (0.5f * i)), 1f + (0.5f * i), Color.white);
 		}
 
-		DOTween.Kill(bloom.intensity, false);
-		DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 0, 2);
+		DOTween.Kill(bloom, false);
+		DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 0, 2).SetTarget(bloom);
 
 		yield return new WaitForSeconds(2f);
 
@@ -182,8 +182,8 @@ public class LimboController : MonoBehaviour {
 
 		yield return new WaitForSeconds(1f);
 
-		DOTween.Kill(bloom.intensity, false);
-		DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 0, 2);
+		DOTween.Kill(bloom, false);
+		DOTween.To(() => bloom.intensity, x => bloom.intensity = x, 0, 2).SetTarget(bloom);
 
 		CameraController.instance.ChangeTarget(Personaje.instance.transform, false);
 		CameraController.instance.ResumeFollow();

@@ -11,6 +11,7 @@ public class MachineFive : MonoBehaviour {
     private int current_index;
     private float init_distance;
     private Vector3 escala_objetivo;
+    private Tween fade_tween;
 
     public Color color;
 
@@ -62,9 +63,9 @@ public class MachineFive : MonoBehaviour {
         float time_wave = 1f;
         float fade_wave = time_wave + time_wave * 0.25f;
         onda.DOScale(15f, time_wave).SetEase(Ease.OutCubic);
-        DOTween.Kill(rec.fade_value);
+        fade_tween.Kill();
         rec.fade_value = 1f;
-        DOTween.To(()=> rec.fade_value, x=> rec.fade_value=x , 0f, fade_wave);        
+        fade_tween = DOTween.To(()=> rec.fade_value, x=> rec.fade_value=x , 0f, fade_wave);        
     }
 
     private void OnDrawGizmos() {

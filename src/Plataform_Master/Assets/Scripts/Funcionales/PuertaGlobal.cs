@@ -410,8 +410,8 @@ public class PuertaGlobal : MonoBehaviour {
                 }
 
                 CameraController.instance.Shake(3);
-                DOTween.Kill(bloom.intensity);
-                DOTween.To(() =>  bloom.intensity, x =>  bloom.intensity = x, .25f, 1.5f);
+                DOTween.Kill(bloom);
+                DOTween.To(() =>  bloom.intensity, x =>  bloom.intensity = x, .25f, 1.5f).SetTarget(bloom);
 
                 SelectorColoresBase.instance.grayscale_value = 1;
 
@@ -424,8 +424,8 @@ public class PuertaGlobal : MonoBehaviour {
 
                 yield return new WaitForSeconds(1.5f);
 
-                DOTween.Kill(bloom.intensity);
-                DOTween.To(() =>  bloom.intensity, x =>  bloom.intensity = x, 0, .5f);
+                DOTween.Kill(bloom);
+                DOTween.To(() =>  bloom.intensity, x =>  bloom.intensity = x, 0, .5f).SetTarget(bloom);
                 GameObject onda = Resources.Load("Prefabs/Onda", typeof(GameObject)) as GameObject;
 
 
@@ -870,8 +870,8 @@ public class PuertaGlobal : MonoBehaviour {
 
         _camera.DOOrthoSize(18, 5);
         _source.PlayOneShot(flashlight);
-        DOTween.Kill(bloom.intensity);
-        DOTween.To(() =>  bloom.intensity, x =>  bloom.intensity = x, 2, 3);
+        DOTween.Kill(bloom);
+        DOTween.To(() =>  bloom.intensity, x =>  bloom.intensity = x, 2, 3).SetTarget(bloom);
         DestelloConLineas destellos = GameObject.Find("Destellos").GetComponent<DestelloConLineas>();
         destellos.EjecutarEfecto(posicion_detalle);
         puerta_final.StartCoroutine("ActivarDetalleFinalCoroutine", id_puerta);
@@ -879,8 +879,8 @@ public class PuertaGlobal : MonoBehaviour {
         yield return new WaitForSeconds(2);
         destellos.OcultarEfecto();
         yield return new WaitForSeconds(1);
-        DOTween.Kill(bloom.intensity);
-        DOTween.To(() =>  bloom.intensity, x =>  bloom.intensity = x, 0, 3);
+        DOTween.Kill(bloom);
+        DOTween.To(() =>  bloom.intensity, x =>  bloom.intensity = x, 0, 3).SetTarget(bloom);
 
         int next_door_to_open = -1;
         for(int i = 0; i < ValoresGlobales.instance.global_estado.Length; i++) {
@@ -946,8 +946,8 @@ public class PuertaGlobal : MonoBehaviour {
             yield return new WaitForSeconds(rotation.length);
             _source.PlayOneShot(rotation_end);
             CameraController.instance.Shake(1);
-            DOTween.Kill(bloom.intensity);
-            DOTween.To(() =>  bloom.intensity, x =>  bloom.intensity = x, 2, 3);
+            DOTween.Kill(bloom);
+            DOTween.To(() =>  bloom.intensity, x =>  bloom.intensity = x, 2, 3).SetTarget(bloom);
             yield return new WaitForSeconds(1);
 
             Vector3 pos = puerta_final.transform.position;
@@ -980,8 +980,8 @@ public class PuertaGlobal : MonoBehaviour {
 
             GameObject.Find("Solidos").transform.GetChild(0).gameObject.SetActive(false);
             GameObject.Find("RandomShapes").transform.GetChild(1).gameObject.SetActive(false);
-            DOTween.Kill(bloom.intensity);
-            DOTween.To(() =>  bloom.intensity, x =>  bloom.intensity = x, 0, 3);
+            DOTween.Kill(bloom);
+            DOTween.To(() =>  bloom.intensity, x =>  bloom.intensity = x, 0, 3).SetTarget(bloom);
 
             yield return new WaitForSeconds(2);
 
