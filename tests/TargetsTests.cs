@@ -259,7 +259,7 @@ public class TargetsTests : GameTest
         Walk(1f, () => player.position.x > 6f);
         Assert.Equal((new Vector3(6f, 4f), new Vector3(6f, -4f)), (m.traslado_pos.position, m.traslado_neg.position));
         Assert.False(m.GetComponent<BoxCollider2D>().enabled);
-        Assert.Equal(2, Host.Played(m.GetComponent<AudioSource>()).Count(c => AudioController.instance.open_zone.Contains(c)));
+        Assert.Single(Host.Played(m.GetComponent<AudioSource>()), c => AudioController.instance.open_zone.Contains(c));
         Walk(-1f, () => player.position.x < 2f);
         Walk(1f, () => player.position.x > 8f);
         Assert.Equal((new Vector3(6f, 4f), new Vector3(6f, -4f)), (m.traslado_pos.position, m.traslado_neg.position));

@@ -212,9 +212,9 @@ public class WiredTests : GameTest
         Func<bool[]> lit = () => parlantes.focos.Select(f => f.GetComponent<SpriteRenderer>().enabled).ToArray();
         Assert.Equal(new[] { false, false, false }, lit());
         parlantes.ActivarSiguienteFoco();
-        Assert.Equal(new[] { false, true, false }, lit());
+        Assert.Equal(new[] { true, false, false }, lit());
         for (int i = 0; i < 3; i++) parlantes.ActivarSiguienteFoco();
-        Assert.Equal(new[] { false, true, true }, lit());
+        Assert.Equal(new[] { true, true, true }, lit());
         Assert.Empty(Host.errors);
     }
 

@@ -44,7 +44,7 @@ public class MoveObjectOnTrigger : MonoBehaviour
 
             if (traslado_neg)
             {
-                traslado_neg.DOMove(traslado_neg.position - desplazamiento, 0.25f).SetEase(Ease.OutBounce).OnComplete(EjecutarSonido);
+                traslado_neg.DOMove(traslado_neg.position - desplazamiento, 0.25f).SetEase(Ease.OutBounce).OnComplete(traslado_pos ? null : (TweenCallback)EjecutarSonido);
             }
 
         }
