@@ -38,7 +38,7 @@ public class GradientEffect : MonoBehaviour {
 	public void StartEffect(bool with_light = false){
 		if(with_light){
 			GameObject prefab = Resources.Load ("Prefabs/Detalles/Light", typeof(GameObject)) as GameObject;
-			current_light = Instantiate (prefab, transform.position + 0.50f * Vector3.forward, Quaternion.identity) as GameObject;
+			current_light = Instantiate (prefab, transform.position + 0.50f * Vector3.forward, Quaternion.identity);
 			current_light.name = "Light";
 			current_light.transform.parent = transform;
 		}

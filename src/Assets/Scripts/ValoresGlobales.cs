@@ -283,8 +283,7 @@ public class ValoresGlobales : MonoBehaviour {
             file = File.Open(Application.persistentDataPath + URL_SAVE_DATA, FileMode.Open);
             bf = new BinaryFormatter();
 
-            GameSavedData datum = data;
-            datum.configuracion_guardada = configuracion_actual;
+            data.configuracion_guardada = configuracion_actual;
 
             bf.Serialize(file, data);
             file.Close();
