@@ -185,7 +185,7 @@ public class Initializer : MonoBehaviour {
 	void CreateKaliCamera(bool follow_camera)
 	{
 		GameObject prefab_kali = Resources.Load ("Prefabs/General/KaliEffect", typeof(GameObject)) as GameObject;
-		GameObject kali_object = (GameObject)Instantiate (prefab_kali);
+		GameObject kali_object = Instantiate (prefab_kali);
 		kali_object.name = "KaliEffect";
 		kali_object.transform.position = new Vector3 (transform.position.x, transform.position.y, kali_object.transform.position.z);
 		if (follow_camera) {

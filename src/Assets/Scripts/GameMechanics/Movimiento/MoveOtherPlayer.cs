@@ -153,9 +153,7 @@ public class MoveOtherPlayer : MonoBehaviour
                 return;
             }
 
-            float duration = speed;
-
-            float move_time = Vector3.Distance(other.position, points[current_index]) / duration;
+            float move_time = Vector3.Distance(other.position, points[current_index]) / speed;
 
             if (with_delay)
             {

@@ -196,11 +196,11 @@ public class ControlLuz : MonoBehaviour
         Vector3 pos_objetivo = circle_1.transform.position;
         pos_objetivo.z = Personaje.instance.transform.position.z;
 
-        Transform Q_t = Personaje.instance.transform;
+        Transform t_personaje = Personaje.instance.transform;
         if (!al_centro)
         {
             int dir = derecha ? 1 : -1;
-            Personaje.instance.transform.DOMove(pos_objetivo + Q_t.right * 2f * dir, 1.5f).SetEase(Ease.InOutQuart);
+            Personaje.instance.transform.DOMove(pos_objetivo + t_personaje.right * 2f * dir, 1.5f).SetEase(Ease.InOutQuart);
         }
         else
         {

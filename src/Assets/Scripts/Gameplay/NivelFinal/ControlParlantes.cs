@@ -17,8 +17,7 @@ public class ControlParlantes : EtherealObject
     protected override void Start()
     {
         base.Start();
-        current_index = -1;
-        current_index++;
+        current_index = 0;
     }
     public void ActivarSiguienteFoco()
     {
