@@ -193,7 +193,7 @@ public class DrawLineController : MonoBehaviour {
     }
     public void MostrarLineaCompleta() {
         _line = GetComponent<LineRenderer>();
-        _line.numPositions = (int)transform.GetChild(0).childCount;
+        _line.numPositions = transform.GetChild(0).childCount;
 
         for (int a = 0; a < _line.numPositions; a++) {
             _line.SetPosition(a, transform.GetChild(0).GetChild(a).position);

@@ -137,7 +137,7 @@ public class LimboController : MonoBehaviour {
 		}
 
 		for (int i = 0; i < 3; i++) {
-			GameObject _onda = Instantiate(onda, rombo_central.position, rombo_central.rotation) as GameObject;
+			GameObject _onda = Instantiate(onda, rombo_central.position, rombo_central.rotation);
 			_onda.GetComponent<OndaController>().EjecutarOnda(rombo_central.position, rombo_central.localScale, rombo_central.localScale * (2f + (0.5f * i)), 1f + (0.5f * i), Color.white);
 		}
 
@@ -260,7 +260,7 @@ public class LimboController : MonoBehaviour {
 
 					_source.PlayOneShot(clips_show_block[Random.Range(0, clips_show_block.Length)]);
 
-					GameObject _onda = Instantiate(onda, _block.position, _block.rotation) as GameObject;
+					GameObject _onda = Instantiate(onda, _block.position, _block.rotation);
 					_onda.GetComponent<OndaController>().EjecutarOnda(_block.position, _block.localScale, _block.localScale * 3.5f, 2.5f, Color.white);
 					
 					current_block += 1;

@@ -484,7 +484,7 @@ public class PuertaGlobal : MonoBehaviour {
             Vector3 previous_pos = (i == 0 ? next_pos : contenedor_indicadores.transform.GetChild(0).GetChild(i - 1).position);
             previous_pos.z += 1;
 
-            DOTween.To(() => (Vector3)previous_pos, x => previous_pos = x, next_pos, duracion_unitaria);
+            DOTween.To(() => previous_pos, x => previous_pos = x, next_pos, duracion_unitaria);
             while(Vector2.Distance(next_pos, previous_pos) > .1f) {
                 contenedor_indicadores.SetPosition(i, previous_pos);
                 yield return new WaitForEndOfFrame();
@@ -659,12 +659,12 @@ public class PuertaGlobal : MonoBehaviour {
     }
 
     private void ToggleDetallesGlobal() {
-        bool crappy_2 = false;
+        bool completada_en_limbo = false;
         if(ValoresGlobales.instance.current_scene_type == Initializer.type.limbo && ValoresGlobales.instance.global_estado[id_puerta] == 1) {
-            crappy_2 = true;
+            completada_en_limbo = true;
         }
         Color color_fondo, color_objeto;
-        if(abierto || crappy_2) {
+        if(abierto || completada_en_limbo) {
             color_fondo = Controlador.instance.current_background_color;
             color_objeto = new Color(1 - color_fondo.r, 1 - color_fondo.g, 1 - color_fondo.b, 1);
             color_fondo.a = 1;
